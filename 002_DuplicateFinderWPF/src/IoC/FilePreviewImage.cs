@@ -1,0 +1,51 @@
+using DuplicateFinder.Core.Helpers.Logging;
+using DuplicateFinder.Core.IoC;
+using Microsoft.WindowsAPICodePack.Shell;
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows.Media.Imaging;
+using Xamarin.Forms;
+
+namespace DuplicateFinder.WPF.IoC
+{
+    public class FilePreviewImage : IFilePreviewImage
+    {
+        /// <summary>
+        /// Runs as a thread-pool task. A missing file gives null, and so does any failure while
+        /// building the thumbnail; failures are logged.
+        /// </summary>
+        public Task<ImageSource> GetImageSource(string FilePath)
+        {
+            return Task.Factory.StartNew(() => {
+                if (File.Exists(FilePath))
+                {
+                    ImageSource source = null;
+                    try
+                    {
+                        ShellFile File = ShellFile.FromFilePath(FilePath);
+
+                        var shellImage = File.Thumbnail.ExtraLargeBitmapSource;
+                        // The thumbnail bitmap is taken before the shell file is disposed.
+                        File.Dispose();
+
+                        // Encoding to PNG turns the WPF bitmap into bytes that Xamarin.Forms can
+                        // load. It runs on the same worker thread that created the bitmap.
+                        PngBitmapEncoder encoder = new PngBitmapEncoder();
+                        MemoryStream stream = new MemoryStream();
+                        encoder.Frames.Add(BitmapFrame.Create(shellImage));
+                        encoder.Save(stream);
+
+                        source = ImageSource.FromStream(() => { return stream; });
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Exception(ex, "Exception at acquiring ExtraLargeBitmapSource(Thumbnail) from file:" + FilePath);
+                    }
+                    return source;
+                }
+                return null;
+            });
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace DuplicateFinder.WPF.IoC
+{
+  /// <summary>
+  /// Calls report failure as IntPtr.Zero or false; check results before using a handle.
+  /// </summary>
+  internal static class NativeMethods
+  {
+
+    [DllImport("kernel32.dll")]
+    public static extern IntPtr LoadLibrary(string dllToLoad);
+
+    [DllImport("kernel32.dll")]
+    public static extern IntPtr GetProcAddress(IntPtr hModule, string procedureName);
+
+
+    [DllImport("kernel32.dll")]
+    public static extern bool FreeLibrary(IntPtr hModule);
+  }
+}
