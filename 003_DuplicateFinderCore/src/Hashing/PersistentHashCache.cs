@@ -205,6 +205,57 @@ public sealed partial class PersistentHashCache : IHashCache, IDisposable
         _writeGate.Dispose();
     }
 
+    /// <summary>
+    /// Writes a detached snapshot only when something changed since the last save; writes are
+    /// serialised through _writeGate, and once disposed only Dispose's own flush still writes.
+    /// </summary>
+    private void Flush(bool disposing)
+    {
+        CacheDocument document;
+        long generation;
+        lock (_gate)
+        {
+            if ((_disposed && !disposing) || _generation == _savedGeneration)
+            {
+                return;
+            }
+            generation = _generation;
+            document = new CacheDocument { Version = CacheVersion, Entries = _entries.Values.Select(Clone).ToList() };
+        }
+
+        _writeGate.Wait();
+        try
+        {
+            // A flush that waited behind a newer one must not overwrite it with an older snapshot.
+            lock (_gate)
+            {
+                if ((_disposed && !disposing) || generation <= _savedGeneration)
+                {
+                    return;
+                }
+            }
+
+            string? directory = Path.GetDirectoryName(Path.GetFullPath(_filePath));
+            if (!string.IsNullOrEmpty(directory))
+            {
+                Directory.CreateDirectory(directory);
+            }
+            File.WriteAllText(_filePath, JsonSerializer.Serialize(document, JsonOptions));
+            lock (_gate)
+            {
+                _savedGeneration = generation;
+            }
+        }
+        catch (Exception exception) when (exception is IOException or UnauthorizedAccessException or NotSupportedException or ArgumentException or SecurityException)
+        {
+            _logger.LogWarning(exception, "Could not save the hash cache to {Path}.", _filePath);
+        }
+        finally
+        {
+            _writeGate.Release();
+        }
+    }
+
     private void Load()
     {
         try
@@ -300,6 +351,9 @@ public sealed partial class PersistentHashCache : IHashCache, IDisposable
         HasValidPair(entry.PartialHash, entry.PartialSha512) &&
         HasValidPair(entry.FullHash, entry.FullSha512) &&
         (entry.PartialHash is null || entry.PartialHashLength > 0);
+
+    private static bool HasValidPair(string? sha256, string? sha512) =>
+        (sha256 is null && sha512 is null) || (FileHashes.IsSha256(sha256) && FileHashes.IsSha512(sha512));
 
     private static FileHashes? ReadHashes(string? sha256, string? sha512) =>
         FileHashes.IsSha256(sha256) && FileHashes.IsSha512(sha512)

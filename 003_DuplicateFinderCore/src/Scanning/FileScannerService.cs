@@ -143,6 +143,23 @@ public sealed partial class FileScannerService : IFileScannerService
             .ConfigureAwait(false);
     }
 
+    /// <summary>
+    /// True for an existing folder; a missing, unreadable or non-folder root is logged and skipped.
+    /// </summary>
+    private bool TryGetDirectoryAttributes(string root, CancellationToken cancellationToken, out FileAttributes attributes)
+    {
+        if (!ManagedDirectoryWalker.TryRead(root, File.GetAttributes, _logger, _accessRecovery, cancellationToken, out attributes))
+        {
+            return false;
+        }
+        if ((attributes & FileAttributes.Directory) != 0)
+        {
+            return true;
+        }
+        _logger.LogWarning("Skipped {Root}: it is not a folder.", root);
+        return false;
+    }
+
     internal static bool IsVolumeRoot(string root)
     {
         // Trailing separators are trimmed on both sides so "C:\" and "C:" compare equal.

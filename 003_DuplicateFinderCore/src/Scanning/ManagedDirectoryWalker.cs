@@ -123,6 +123,43 @@ public static partial class ManagedDirectoryWalker
         }
     }
 
+    private static bool TryGetAttributes(string path, ILogger logger, IAccessIssueRecovery? accessRecovery, CancellationToken cancellationToken, out FileAttributes attributes)
+        => TryRead(path, File.GetAttributes, logger, accessRecovery, cancellationToken, out attributes);
+
+    private static bool TryGetFileEntry(string path, ILogger logger, IAccessIssueRecovery? accessRecovery, CancellationToken cancellationToken, out FileEntry? entry)
+        => TryRead(path, ReadFileEntry, logger, accessRecovery, cancellationToken, out entry);
+
+    /// <summary>
+    /// An access-denied error gets one recovery and one retry, as a directory listing does; any
+    /// other I/O error (the path deleted meanwhile, for example) is logged and the path skipped.
+    /// </summary>
+    internal static bool TryRead<T>(string path, Func<string, T> read, ILogger logger, IAccessIssueRecovery? accessRecovery, CancellationToken cancellationToken, out T value)
+    {
+        var recoveryAttempted = false;
+        while (true)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+            try
+            {
+                value = read(path);
+                return true;
+            }
+            catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or SecurityException)
+            {
+                if (!recoveryAttempted && AccessIssueClassifier.IsAccessDenied(ex) &&
+                    (accessRecovery?.TryRecover(path, cancellationToken) ?? false))
+                {
+                    recoveryAttempted = true;
+                    continue;
+                }
+
+                logger.LogWarning("Skipped {Path}: {Message}", path, ex.Message);
+                value = default!;
+                return false;
+            }
+        }
+    }
+
     private static FileEntry? ReadFileEntry(string path)
     {
         var info = new FileInfo(path);
