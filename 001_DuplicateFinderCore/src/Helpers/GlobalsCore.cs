@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using DuplicateFinder.Core.IoC;
 using System.Xml.Serialization;
 using System.Drawing;
+using Size = System.Drawing.Size;
 
 using DuplicateFinder.Core.Helpers.Logging;
 

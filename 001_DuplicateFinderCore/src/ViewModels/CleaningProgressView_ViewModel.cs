@@ -74,7 +74,7 @@ namespace DuplicateFinder.Core.ViewModels
                                              where fileInfoVM.IsSelectedForRemoval == true
                                              select fileInfoVM).ToList().Count;
 
-			this.CloseCommand = new Command(() => EventAggregator.Invoke_RequestCloseProgram(this, false));
+			this.CloseCommand = new Command(() => EventAggregator.Invoke_RequestCloseProgram(this, 0));
             this.ProgressText = string.Format(AppStrings.CleaningProgressView_ProgressText, 0, selectedForRemovalCount_);
         }
 
@@ -193,7 +193,7 @@ namespace DuplicateFinder.Core.ViewModels
         {
             this.fileInfoVMs_ = fileInfoVMs;
             this.BackCommand = new Command(OnBackCommand);
-			this.CloseCommand = new Command(() => EventAggregator.Invoke_RequestCloseProgram(this, false));
+			this.CloseCommand = new Command(() => EventAggregator.Invoke_RequestCloseProgram(this, 0));
             this.BuyCommand = new Command(() => System.Diagnostics.Process.Start("https://www.store.example/suite/buy?phash=dupfinder"));
 
             // ulong matches FileInfo.Size. Every entry in the list is counted, whether or not it

@@ -91,7 +91,7 @@ namespace DuplicateFinder.Core.ViewModels
 		public CleaningView_ViewModel()
         {
 			this.DeleteFilesCommand = new Command(() => GlobalsCore.MainPage.ShowCleaningProgressView(this.FileInfoViewModels));
-			this.CloseCommand = new Command(() => EventAggregator.Invoke_RequestCloseProgram(this, false));
+			this.CloseCommand = new Command(() => EventAggregator.Invoke_RequestCloseProgram(this, 0));
 			this.BackCommand = new Command(() => GlobalsCore.MainPage.ShowStartView(this));
 
 			// RegisterAtViewModels reads the FileTypeFilters that BuildViewModels fills, so the
@@ -107,7 +107,7 @@ namespace DuplicateFinder.Core.ViewModels
             // Set the inital filter as selected
             FileTypeFilters.Find((x) => !x.FileType.HasValue).ChildrenSelectionState = Controls.SelectionStates.Selected;
             // ... and it is the Other category filter that is inital removed
-            FileTypeFilters.Find((x) => x.FileType == FileType.Other).ChildrenSelectionState = Controls.SelectionStates.UnSelected;
+            FileTypeFilters.Find((x) => x.FileType == FileType.other).ChildrenSelectionState = Controls.SelectionStates.UnSelected;
         }
 
         private void BuildViewModels()

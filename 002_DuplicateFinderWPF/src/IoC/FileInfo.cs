@@ -17,7 +17,7 @@ namespace DuplicateFinder.WPF.IoC
         public string FullDirPath { get; set; } = "";
         public string FileName { get; set; } = "";
         public UInt64 Size { get; set; }
-        public FileType Type { get; set; } = FileType.Unset;
+        public FileType Type { get; set; } = FileType.other;
         public override string ToString()
         {
             return FilePath;

@@ -1,6 +1,7 @@
 using DuplicateFinder.Core.Events;
 using DuplicateFinder.Core.Helpers;
 using DuplicateFinder.Core.IoC;
+using DuplicateFinder.Core.Resources;
 using MFT_Lib;
 
 using System;
