@@ -44,10 +44,11 @@ namespace DuplicateFinder.WPF
 
             if (!GlobalsCore.CommandLineArgs.NoSplashScreen)
             {
-                // SplashScreen expects a path relative to the application, so the
-                // working-directory prefix is cut off. This relies on ResourceDirectory starting
+                // SplashScreen expects the built-in resource's name, a path relative to the
+                // application with '/' separators, so the working-directory prefix and its
+                // separator are cut off. This relies on ResourceDirectory starting
                 // with WorkingDirectory.
-                var splashScreenPath = (GlobalsCore.ResourceDirectory + GetSplashScreenFileName()).Substring(GlobalsCore.WorkingDirectory.Length);
+                var splashScreenPath = (GlobalsCore.ResourceDirectory + GetSplashScreenFileName()).Substring(GlobalsCore.WorkingDirectory.Length + 1).Replace('\\', '/');
                 var splash = new SplashScreen(splashScreenPath);
                 splash.Show(autoClose: true);
             }

@@ -27,7 +27,7 @@ namespace DuplicateFinder.WPF.Helpers
         {
             // The full path is resolved against the current directory once here, so later
             // directory changes do not move the file.
-            _path = new FileInfo(IniPath).FullName.ToString();
+            _path = new System.IO.FileInfo(IniPath).FullName.ToString();
         }
 
         /// <summary>

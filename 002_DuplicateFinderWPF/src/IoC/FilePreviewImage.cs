@@ -35,6 +35,7 @@ namespace DuplicateFinder.WPF.IoC
                         MemoryStream stream = new MemoryStream();
                         encoder.Frames.Add(BitmapFrame.Create(shellImage));
                         encoder.Save(stream);
+                        stream.Position = 0;
 
                         source = ImageSource.FromStream(() => { return stream; });
                     }

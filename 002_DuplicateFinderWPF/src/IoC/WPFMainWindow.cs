@@ -41,7 +41,7 @@ namespace DuplicateFinder.WPF.IoC
 
         public void SetWindowState(WPFWindowState WindowState)
         {
-            System.Windows.Application.Current.MainWindow.WindowState = WindowState;
+            System.Windows.Application.Current.MainWindow.WindowState = (WindowState)WindowState;
         }
 
         public void Activate()

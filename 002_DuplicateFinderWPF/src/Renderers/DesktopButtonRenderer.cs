@@ -3,11 +3,12 @@ using System.ComponentModel;
 using System.Windows;
 using DuplicateFinder.Core.Controls;
 using DuplicateFinder.Core.Helpers.Logging;
-using DuplicateFinder.Core.Helpers.Windows;
 using DuplicateFinder.WPF.Controls;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.WPF;
+using CornerRadius = System.Windows.CornerRadius;
+using Thickness = System.Windows.Thickness;
 
 namespace DuplicateFinder.WPF.Renderers
 {

@@ -1,10 +1,8 @@
 using System.ComponentModel;
 using System.Windows.Media.Media3D;
 using DuplicateFinder.Core.Controls;
-using DuplicateFinder.Core.Helpers.Windows;
 using DuplicateFinder.Core.ViewModels;
 using DuplicateFinder.WPF.Controls;
-using DuplicateFinder.WPF.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.WPF;
 
