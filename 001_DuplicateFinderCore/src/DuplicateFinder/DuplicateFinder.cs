@@ -1591,7 +1591,7 @@ namespace DuplicateFinder
             int i = 0;
             btnDeleteL.Enabled = false;
             btnDeleteR.Enabled = false;
-            foreach (ListViewItem item in lb.Items)
+            foreach (ListViewItem item in new System.Collections.ArrayList(lb.Items))
             {
                 string filename = item.SubItems[index].Text;
                 if (item.Selected)
