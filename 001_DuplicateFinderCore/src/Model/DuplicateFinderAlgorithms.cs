@@ -223,8 +223,8 @@ namespace DuplicateFinder.Core.Model
                 };
 
                 EqualHashes = result;
-                // Here progress is 100, while the passes above use a 0 to 1 scale.
-                ReportProgress(100, "");
+                // Progress ends at 1, the top of the 0 to 1 scale of the passes above.
+                ReportProgress(1, "");
                 ModelEventAggregator.Invoke_GetGroupedByHashesComplete(this, true);
             }
             catch (OperationCanceledException) //user cancel

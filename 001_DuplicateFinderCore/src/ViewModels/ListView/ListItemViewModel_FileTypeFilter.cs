@@ -176,7 +176,7 @@ namespace DuplicateFinder.Core.ViewModels.ListView
                             {
                                 ChildrenSelectionState = SelectionStates.UnSelected;
                             }
-                            else if (SelectedCount == ChildViewModels.Count)
+                            else if (SelectedCount == DuplicatesCount)
                             {
                                 ChildrenSelectionState = SelectionStates.Selected;
                             }
