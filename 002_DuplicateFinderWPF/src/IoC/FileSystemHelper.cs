@@ -120,7 +120,7 @@ namespace DuplicateFinder.WPF.IoC
                 }
 
                 //Statusanzeige auf Fertigstellung setzen
-                ReportProgress(100);
+                ReportProgress(1);
                 #endregion
 
                 ModelEventAggregator.Invoke_GetFileListCompleted(this, true);
@@ -236,7 +236,7 @@ namespace DuplicateFinder.WPF.IoC
                     }
                 }
 
-                ReportProgress(100);
+                ReportProgress(1);
                 ModelEventAggregator.Invoke_GetFileListCompleted(this, true);
             }
             catch (OperationCanceledException)
