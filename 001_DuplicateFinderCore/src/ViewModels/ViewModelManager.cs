@@ -78,11 +78,11 @@ namespace DuplicateFinder.Core.ViewModels
         }
 
         /// <summary>
-        /// Only the list from the first call is used. Later lists are ignored.
+        /// Each call builds the view model from its list, the files of that cleaning.
         /// </summary>
         public static CleaningResultView_ViewModel GetCleaningResultViewViewModel(List<ListItemViewModel_IFileInfo> fileInfoVMs)
         {
-            if(cleaningResultViewViewModel_ == null)
+            // A new one for every cleaning.
             {
                 cleaningResultViewViewModel_ = new CleaningResultView_ViewModel(fileInfoVMs);
             }

@@ -41,6 +41,7 @@ namespace DuplicateFinder.Core.Tests
             Assert.Equal(new[] { dir + "b.bin", dir + "sub/d.jpg" }, group.Duplicates.Select(f => f.FilePath).OrderBy(p => p));
             Assert.Contains("listed True", events);
             Assert.Contains("hashing", events);
+            Assert.Equal(1, ViewModelManager.GetProgressViewViewModel().ProgressValue);
         }
 
         [Fact]
@@ -54,7 +55,8 @@ namespace DuplicateFinder.Core.Tests
             EventHandler<ModelEventAggregator.Progress> listing = (s, e) =>
             {
                 if (!cancelListing || e.Value != 0) return;
-                TestApp.WaitUntil(() => ModelManager.FileSystemHelper.IsRunning);
+                // As a user, who sees the progress view first.
+                TestApp.WaitUntil(() => ModelManager.FileSystemHelper.IsRunning && GlobalsCore.MainPage.CurrentView is Views.ProgressView);
                 canceled = ViewModelManager.GetProgressViewViewModel().StartCancel();
             };
             EventHandler<ModelEventAggregator.Progress> hashing = (s, e) =>
@@ -74,7 +76,7 @@ namespace DuplicateFinder.Core.Tests
                 TestApp.WaitUntil(() => results.Count == 1);
                 Assert.True(canceled);
                 Assert.Equal("listed False", results[0]);
-                Assert.IsType<Views.StartView>(GlobalsCore.MainPage.CurrentView);
+                TestApp.WaitUntil(() => GlobalsCore.MainPage.CurrentView is Views.StartView);
 
                 cancelListing = canceled = false;
                 TestApp.Start().StartDuplicateSearch(dir);
@@ -97,6 +99,8 @@ namespace DuplicateFinder.Core.Tests
         {
             var dir = TestApp.MakeFolder(("a.bin", 20000, 1), ("b.bin", 20000, 1), ("c.bin", 20000, 1),
                 ("x.jpg", 15000, 2), ("y.jpg", 15000, 2), ("single.bin", 30000, 3));
+            // An earlier search's result view counts up on the same view model for up to 800 ms.
+            Thread.Sleep(1000);
 
             TestApp.Search(dir);
 

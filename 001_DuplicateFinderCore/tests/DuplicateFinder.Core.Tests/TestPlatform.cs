@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -18,12 +19,28 @@ using Xunit;
 namespace DuplicateFinder.Core.Tests
 {
     /// <summary>
-    /// Stands in for the platform part of Xamarin.Forms (the WPF platform in the program):
-    /// work for the main thread runs at once, animations are off, and the platform is named
-    /// "Test", so the views take their non-WPF branches.
+    /// Stands in for the platform part of Xamarin.Forms (the WPF platform in the program): work
+    /// for the main thread runs in order on a thread of its own, as on WPF's dispatcher;
+    /// animations are off; the platform is named "Test", so the views take their non-WPF branches.
     /// </summary>
     class TestPlatform : IPlatformServices, ISystemResourcesProvider
     {
+        readonly BlockingCollection<Action> mainQueue_ = new BlockingCollection<Action>();
+        readonly Thread main_;
+
+        public TestPlatform()
+        {
+            main_ = new Thread(() =>
+            {
+                foreach (var action in mainQueue_.GetConsumingEnumerable())
+                {
+                    try { action(); }
+                    catch (Exception ex) { Console.Error.WriteLine(ex); }
+                }
+            }) { IsBackground = true };
+            main_.Start();
+        }
+
         class StillTicker : Ticker
         {
             public override bool SystemEnabled => false;
@@ -31,10 +48,10 @@ namespace DuplicateFinder.Core.Tests
             protected override void DisableTimer() { }
         }
 
-        public bool IsInvokeRequired => false;
+        public bool IsInvokeRequired => Thread.CurrentThread != main_;
         public string RuntimePlatform => "Test";
         public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
-        public void BeginInvokeOnMainThread(Action action) => action();
+        public void BeginInvokeOnMainThread(Action action) => mainQueue_.Add(action);
         public Ticker CreateTicker() => new StillTicker();
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
         public string GetHash(string input) => GetMD5Hash(input);
@@ -117,8 +134,7 @@ namespace DuplicateFinder.Core.Tests
         /// </summary>
         public static void Search(string dir)
         {
-            Start();
-            var view = GlobalsCore.MainPage.CurrentView;
+            var view = Start().MainPage is MainPage page ? page.CurrentView : null;
             Start().StartDuplicateSearch(dir);
             WaitUntil(() => GlobalsCore.MainPage.CurrentView is Views.ResultView && GlobalsCore.MainPage.CurrentView != view);
         }
