@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using DuplicateFinder.Core.Helpers;
+using DuplicateFinder.Core.IoC;
+using DuplicateFinder.Core.ViewModels;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DuplicateFinder.Core.Tests
+{
+    /// <summary>
+    /// B1 (command line), B9 (update download) and the size texts.
+    /// </summary>
+    public class StartAndUpdateTests
+    {
+        [Fact]
+        public void Command_line_arguments_are_read_without_regard_to_case()
+        {
+            // CodeBase, since the runner may load a shadow copy of this assembly.
+            var exe = new Uri(typeof(CommandLineProbe).Assembly.CodeBase).LocalPath;
+            var args = "/SearchPath=\"/tmp/my dir\" /logfilepath=/tmp/df.log /Language=de-DE /NoSplashScreen /nofadeinanimation"
+                + " /NoCheckForUpdate /StartedByMe /StartPos=10,20 /StartSize=800,x /DPIScalingFactor=2";
+            var mono = Type.GetType("Mono.Runtime") != null;
+            var probe = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + args : args)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            });
+            var output = probe.StandardOutput.ReadToEnd().Trim() + probe.StandardError.ReadToEnd();
+            probe.WaitForExit();
+
+            Assert.Equal("/tmp/my dir|/tmp/df.log|de-DE|True|True|True|True|10,20|800,-1|2", output);
+        }
+
+        /// <summary>
+        /// The program's updater downloads from the update server; this one reports two steps.
+        /// </summary>
+        class SteppingUpdater : IUpdater
+        {
+            public event DownloadProgressChangedEventHandler ProgressChanged;
+            public event AsyncCompletedEventHandler DownloadComplete;
+
+            static DownloadProgressChangedEventArgs Progress(int percent, long received, long total) =>
+                (DownloadProgressChangedEventArgs)typeof(DownloadProgressChangedEventArgs)
+                    .GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance).Single()
+                    .Invoke(new object[] { percent, null, received, total });
+
+            public Task StartDownloadAsync(UpdateInfo updateInfo) => Task.Run(() =>
+            {
+                ProgressChanged?.Invoke(this, Progress(25, 768, 3072));
+                Thread.Sleep(1100);
+                ProgressChanged?.Invoke(this, Progress(100, 3072, 3072));
+                DownloadComplete?.Invoke(this, new AsyncCompletedEventArgs(null, false, null));
+            });
+
+            public void CancelDownload() { }
+            public void ExecuteUpdate(UpdateInfo updateInfo) { }
+        }
+
+        [Fact]
+        public void Update_view_shows_the_download_progress_and_speed()
+        {
+            TestApp.Start();
+            DependencyService.Register<IUpdater, SteppingUpdater>();
+            var vm = ViewModelManager.GetUpdateViewViewModel(new UpdateInfo { NewVersion = "2.0", NewFileSize = 3072 });
+            var texts = new List<string>();
+            vm.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(vm.DownloadedBytes)) texts.Add(vm.DownloadedBytes); };
+            var done = new ManualResetEventSlim();
+            vm.DownloadComplete += (s, e) => done.Set();
+
+            vm.StartDownloadAsync();
+
+            Assert.True(done.Wait(10000));
+            Assert.Equal(new[] { "768 Byte of 3.00 kB", "3.00 kB of 3.00 kB" }, texts);
+            Assert.Equal(1.0, vm.DownloadProgressValue);
+            Assert.Matches(@"^\d+\.\d\d kB/s$", vm.DownloadSpeed);
+        }
+
+        [Fact]
+        public void Sizes_are_written_in_1000_or_1024_based_units()
+        {
+            Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            Assert.Equal("0 Bytes", GlobalsCore.SizeInBytesToString(0, true));
+            Assert.Equal("999 Byte", GlobalsCore.SizeInBytesToString(999, false));
+            Assert.Equal("1000 Byte", GlobalsCore.SizeInBytesToString(1000, true));
+            Assert.Equal("1.00 kB", GlobalsCore.SizeInBytesToString(1000, false));
+            Assert.Equal("1.50 kB", GlobalsCore.SizeInBytesToString(1536, true));
+            Assert.Equal("1.50 MB", GlobalsCore.SizeInBytesToString(1500000, false));
+            Assert.Equal("1.00 GB", GlobalsCore.SizeInBytesToString(1UL << 30, true));
+            Assert.Equal("2.00 TB", GlobalsCore.SizeInBytesToString(2000000000000, false));
+        }
+    }
+}
