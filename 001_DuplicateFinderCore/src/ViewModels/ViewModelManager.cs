@@ -82,10 +82,7 @@ namespace DuplicateFinder.Core.ViewModels
         /// </summary>
         public static CleaningResultView_ViewModel GetCleaningResultViewViewModel(List<ListItemViewModel_IFileInfo> fileInfoVMs)
         {
-            // A new one for every cleaning.
-            {
-                cleaningResultViewViewModel_ = new CleaningResultView_ViewModel(fileInfoVMs);
-            }
+            cleaningResultViewViewModel_ = new CleaningResultView_ViewModel(fileInfoVMs);
 
             return cleaningResultViewViewModel_;
         }
