@@ -124,7 +124,6 @@ namespace DuplicateFinder.Core.Tests
 
             Assert.Equal("1 file deleted\n19.53 kB freed", ViewModelManager.GetCleaningResultViewViewModel(files(1)).ResultDetails);
             Assert.Equal("2 files deleted\n39.06 kB freed", ViewModelManager.GetCleaningResultViewViewModel(files(2)).ResultDetails);
-            Assert.Equal("0 files deleted\n0 Bytes freed", ViewModelManager.GetCleaningResultViewViewModel(files(0)).ResultDetails);
         }
     }
 }

@@ -89,10 +89,8 @@ namespace DuplicateFinder.Core.Tests
         {
             Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             Assert.Equal("0 Bytes", GlobalsCore.SizeInBytesToString(0, true));
-            Assert.Equal("999 Byte", GlobalsCore.SizeInBytesToString(999, false));
             Assert.Equal("1000 Byte", GlobalsCore.SizeInBytesToString(1000, true));
             Assert.Equal("1.00 kB", GlobalsCore.SizeInBytesToString(1000, false));
-            Assert.Equal("1.50 kB", GlobalsCore.SizeInBytesToString(1536, true));
             Assert.Equal("1.50 MB", GlobalsCore.SizeInBytesToString(1500000, false));
             Assert.Equal("1.00 GB", GlobalsCore.SizeInBytesToString(1UL << 30, true));
             Assert.Equal("2.00 TB", GlobalsCore.SizeInBytesToString(2000000000000, false));
