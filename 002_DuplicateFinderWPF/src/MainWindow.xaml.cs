@@ -14,6 +14,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.WPF;
 using DataFormats = System.Windows.DataFormats;
 using DragEventArgs = System.Windows.DragEventArgs;
+// The real renderer platform has a LabelRenderer of its own.
+using LabelRenderer = DuplicateFinder.WPF.Renderers.LabelRenderer;
 
 [assembly: ExportRenderer(typeof(XDesktopButton), typeof(DesktopButtonRenderer))]
 [assembly: ExportRenderer(typeof(XRadialProgress), typeof(RadialProgressRenderer))]

@@ -7,11 +7,8 @@ namespace Xamarin.Forms.Platform.WPF
 {
     public class FormsApplicationPage : Window
     {
-        public Application Application { get; private set; }
-
         public void LoadApplication(Application application)
         {
-            Application = application;
             Application.Current = application;
         }
     }

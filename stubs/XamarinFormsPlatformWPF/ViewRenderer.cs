@@ -10,16 +10,9 @@ namespace Xamarin.Forms.Platform.WPF
         where TElement : View
         where TNativeElement : FrameworkElement
     {
-        public TElement Element { get; private set; }
+        public TElement Element { get; }
 
         public TNativeElement Control { get; private set; }
-
-        public void SetElement(VisualElement element)
-        {
-            var oldElement = Element;
-            Element = (TElement)element;
-            OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, Element));
-        }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {

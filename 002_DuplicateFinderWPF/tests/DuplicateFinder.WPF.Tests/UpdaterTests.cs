@@ -36,6 +36,8 @@ namespace DuplicateFinder.WPF.Tests
         [Fact]
         public async Task No_update_when_the_server_has_the_running_version()
         {
+            // The running version is the main module's file version: DuplicateFinder.WPF.exe's in
+            // the program, but under Mono the main module is the runtime itself, which has none.
             using (var server = new UpdateServer.Server(Port, installer_, GlobalsCore.MainExeVersion ?? ""))
             {
                 server.Start();
