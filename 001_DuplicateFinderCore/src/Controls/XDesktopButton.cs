@@ -9,8 +9,8 @@ namespace DuplicateFinder.Core.Controls
     public enum ButtonStates { Default, MouseOver, MouseDown, Normal = Default, Released = Default }
 
     /// <summary>
-    /// One value per button state. Each change is reported to the owning button, which raises
-    /// PropertyChanged under the name of the whole set.
+    /// One value per button state. Each change is reported to the owner: XDesktopButton raises
+    /// PropertyChanged under the name of the whole set, the WPF head's AdvancedButton redraws.
     /// </summary>
     public class ButtonStateValues<T>
     {

@@ -14,35 +14,6 @@ namespace DuplicateFinder.WPF.Controls
     /// </summary>
     public partial class AdvancedButton : UserControl
     {
-        /// <summary>
-        /// One value per button state. Setting one redraws the button; a state without a value of
-        /// its own shows the Default one.
-        /// </summary>
-        public class StateValues<T> where T : class
-        {
-            private readonly Action changed_;
-            private T default_, mouseOver_, mouseDown_, disabled_;
-
-            internal StateValues(Action changed)
-            {
-                changed_ = changed;
-            }
-
-            public T Default { get => default_; set { default_ = value; changed_(); } }
-            public T MouseOver { get => mouseOver_; set { mouseOver_ = value; changed_(); } }
-            public T MouseDown { get => mouseDown_; set { mouseDown_ = value; changed_(); } }
-            public T Disabled { get => disabled_; set { disabled_ = value; changed_(); } }
-
-            internal T For(ButtonStates state, bool isEnabled)
-            {
-                T value = !isEnabled ? disabled_
-                    : state == ButtonStates.MouseOver ? mouseOver_
-                    : state == ButtonStates.MouseDown ? mouseDown_
-                    : default_;
-                return value ?? default_;
-            }
-        }
-
         public static readonly DependencyProperty CaptionProperty = DependencyProperty.Register(nameof(Caption), typeof(string), typeof(AdvancedButton), new PropertyMetadata(null, Redraw));
         public static readonly DependencyProperty DescriptionProperty = DependencyProperty.Register(nameof(Description), typeof(string), typeof(AdvancedButton), new PropertyMetadata(null, Redraw));
         public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register(nameof(CornerRadius), typeof(CornerRadius), typeof(AdvancedButton));
@@ -65,19 +36,19 @@ namespace DuplicateFinder.WPF.Controls
 
         public ICommand CommandMouseClick { get; set; }
 
-        public StateValues<Brush> BackgroundBrushes { get; }
-        public StateValues<Brush> BorderBrushes { get; }
-        public StateValues<Brush> TextBrushes { get; }
-        public StateValues<ImageSource> MouseStatesImage { get; }
+        public ButtonStateValues<Brush> BackgroundBrushes { get; }
+        public ButtonStateValues<Brush> BorderBrushes { get; }
+        public ButtonStateValues<Brush> TextBrushes { get; }
+        public ButtonStateValues<ImageSource> MouseStatesImage { get; }
 
         private readonly XDesktopButton element_;
 
         public AdvancedButton()
         {
-            BackgroundBrushes = new StateValues<Brush>(UpdateLook);
-            BorderBrushes = new StateValues<Brush>(UpdateLook);
-            TextBrushes = new StateValues<Brush>(UpdateLook);
-            MouseStatesImage = new StateValues<ImageSource>(UpdateLook);
+            BackgroundBrushes = new ButtonStateValues<Brush>(UpdateLook);
+            BorderBrushes = new ButtonStateValues<Brush>(UpdateLook);
+            TextBrushes = new ButtonStateValues<Brush>(UpdateLook);
+            MouseStatesImage = new ButtonStateValues<ImageSource>(UpdateLook);
             InitializeComponent();
             UpdateLook();
         }
@@ -85,6 +56,18 @@ namespace DuplicateFinder.WPF.Controls
         public AdvancedButton(XDesktopButton element) : this()
         {
             element_ = element;
+        }
+
+        /// <summary>
+        /// The value for the state; a state without a value of its own shows the Default one.
+        /// </summary>
+        private static T For<T>(ButtonStateValues<T> values, ButtonStates state, bool isEnabled) where T : class
+        {
+            T value = !isEnabled ? values.Disabled
+                : state == ButtonStates.MouseOver ? values.MouseOver
+                : state == ButtonStates.MouseDown ? values.MouseDown
+                : values.Default;
+            return value ?? values.Default;
         }
 
         private static void Redraw(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -98,10 +81,10 @@ namespace DuplicateFinder.WPF.Controls
             if (image == null)
                 return;
 
-            Background = BackgroundBrushes.For(CurrentState, IsEnabled) ?? Brushes.Transparent;
-            BorderBrush = BorderBrushes.For(CurrentState, IsEnabled) ?? BorderBrush;
-            Foreground = TextBrushes.For(CurrentState, IsEnabled) ?? Foreground;
-            image.Source = MouseStatesImage.For(CurrentState, IsEnabled) ?? Image;
+            Background = For(BackgroundBrushes, CurrentState, IsEnabled) ?? Brushes.Transparent;
+            BorderBrush = For(BorderBrushes, CurrentState, IsEnabled) ?? BorderBrush;
+            Foreground = For(TextBrushes, CurrentState, IsEnabled) ?? Foreground;
+            image.Source = For(MouseStatesImage, CurrentState, IsEnabled) ?? Image;
             txtCaption.Visibility = string.IsNullOrEmpty(Caption) ? Visibility.Collapsed : Visibility.Visible;
             txtDescription.Visibility = string.IsNullOrEmpty(Description) ? Visibility.Collapsed : Visibility.Visible;
         }
