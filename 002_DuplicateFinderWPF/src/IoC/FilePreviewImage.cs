@@ -35,9 +35,8 @@ namespace DuplicateFinder.WPF.IoC
                         MemoryStream stream = new MemoryStream();
                         encoder.Frames.Add(BitmapFrame.Create(shellImage));
                         encoder.Save(stream);
-                        stream.Position = 0;
 
-                        source = ImageSource.FromStream(() => { return stream; });
+                        source = ImageSource.FromStream(() => { return new MemoryStream(stream.ToArray()); });
                     }
                     catch (Exception ex)
                     {
