@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.WPF's ViewRenderer: pairs a Xamarin.Forms view with the WPF
-// element that draws it and carries the common view properties over.
+// element that draws it. Without the real renderer platform no element is handed in, so it only
+// keeps the native control and offers the members the renderers use.
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -21,29 +22,10 @@ namespace Xamarin.Forms.Platform.WPF
         protected void SetNativeControl(TNativeElement control)
         {
             Control = control;
-            if (control == null || Element == null)
-                return;
-            UpdateWidth();
-            UpdateHeight();
-            UpdateBackground();
-            control.IsEnabled = Element.IsEnabled;
-            control.Visibility = Element.IsVisible ? Visibility.Visible : Visibility.Collapsed;
         }
 
         protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (Control == null)
-                return;
-            if (e.PropertyName == VisualElement.WidthRequestProperty.PropertyName)
-                UpdateWidth();
-            else if (e.PropertyName == VisualElement.HeightRequestProperty.PropertyName)
-                UpdateHeight();
-            else if (e.PropertyName == VisualElement.BackgroundColorProperty.PropertyName)
-                UpdateBackground();
-            else if (e.PropertyName == VisualElement.IsEnabledProperty.PropertyName)
-                Control.IsEnabled = Element.IsEnabled;
-            else if (e.PropertyName == VisualElement.IsVisibleProperty.PropertyName)
-                Control.Visibility = Element.IsVisible ? Visibility.Visible : Visibility.Collapsed;
         }
 
         protected void UpdateWidth()
