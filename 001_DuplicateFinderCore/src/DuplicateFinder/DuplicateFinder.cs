@@ -1185,6 +1185,7 @@ namespace DuplicateFinder
                 btnBrowse.Enabled = false;
                 hash_list.Clear();
                 file_count = 0.0;
+                lb.Columns[0].Text = Conversions.ToString(file_count) + " " + get_string("Files Scanned");
                 lb.Items.Clear();
                 API.start_progress_marquee(true);
                 // Progress is shown through the counter column and the marquee, not through
@@ -1618,7 +1619,7 @@ namespace DuplicateFinder
                     i = 0;
                 }
             }
-            btnDeleteL.Enabled = true;
+            btnDeleteL.Enabled = !disable_left_buttons;
             btnDeleteR.Enabled = true;
             Cursor = Cursors.Default;
         }

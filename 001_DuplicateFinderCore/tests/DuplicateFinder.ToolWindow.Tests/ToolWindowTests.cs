@@ -158,6 +158,10 @@ namespace DuplicateFinder.ToolWindow.Tests
             Assert.Equal(4, Scanned());
             Assert.Equal("Start Again", Menu("CancelScanToolStripMenuItem").Text);
             Assert.True(Menu("ExportResultsToolStripMenuItem").Enabled);
+
+            // A scan that finds nothing does not keep the previous scan's count.
+            Scan(Directory.CreateDirectory(Path.Combine(root, "empty")).FullName);
+            Assert.Equal("0 Files Scanned", List.Columns[0].Text);
         }
 
         [Fact]
@@ -267,6 +271,18 @@ namespace DuplicateFinder.ToolWindow.Tests
             Assert.Empty(Items);
             Assert.False(System.IO.File.Exists(left[2]));
             Assert.True(System.IO.File.Exists(right[2]));
+
+            // In the file mode the left column holds a label, so a right-hand delete leaves the left button off.
+            string chosen = File("chosen.txt", "D"), copy = File("d/copy.txt", "D");
+            Menu("CancelScanToolStripMenuItem").PerformClick();
+            Get<RadioButton>("boxSpecify").Checked = true;
+            Get<TextBox>("txtFilePath").Text = chosen;
+            Next();
+            Scan(root);
+            Select(Items.Single(r => r.SubItems[1].Text == copy));
+            Get<Button>("btnDeleteR").PerformClick();
+            Assert.False(System.IO.File.Exists(copy));
+            Assert.False(Get<Button>("btnDeleteL").Enabled);
         }
 
         [Fact]
