@@ -2,13 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using DuplicateFinder.Core.Events;
 using DuplicateFinder.Core.Helpers;
 using DuplicateFinder.Core.IoC;
+using DuplicateFinder.Core.Model;
 using DuplicateFinder.Core.ViewModels;
 using Xamarin.Forms;
 using Xunit;
@@ -20,13 +23,14 @@ namespace DuplicateFinder.Core.Tests
     /// </summary>
     public class StartAndUpdateTests
     {
-        [Fact]
-        public void Command_line_arguments_are_read_without_regard_to_case()
+        /// <summary>
+        /// Starts this test assembly as the program (CommandLineProbe) with the given arguments;
+        /// returns what it printed and its exit code.
+        /// </summary>
+        static (string output, int exitCode) Probe(string args)
         {
             // CodeBase, since the runner may load a shadow copy of this assembly.
             var exe = new Uri(typeof(CommandLineProbe).Assembly.CodeBase).LocalPath;
-            var args = "/SearchPath=\"/tmp/my dir\" /logfilepath=/tmp/df.log /Language=de-DE /NoSplashScreen /nofadeinanimation"
-                + " /NoCheckForUpdate /StartedByMe /StartPos=10,20 /StartSize=800,x /DPIScalingFactor=2";
             var mono = Type.GetType("Mono.Runtime") != null;
             var probe = Process.Start(new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + args : args)
             {
@@ -36,8 +40,76 @@ namespace DuplicateFinder.Core.Tests
             });
             var output = probe.StandardOutput.ReadToEnd().Trim() + probe.StandardError.ReadToEnd();
             probe.WaitForExit();
+            return (output, probe.ExitCode);
+        }
 
-            Assert.Equal("/tmp/my dir|/tmp/df.log|de-DE|True|True|True|True|10,20|800,-1|2", output);
+        [Fact]
+        public void Command_line_arguments_are_read_without_regard_to_case()
+        {
+            var args = "/SearchPath=\"/tmp/my dir\" /logfilepath=/tmp/df.log /Language=de-DE /NoSplashScreen /nofadeinanimation"
+                + " /NoCheckForUpdate /StartedByMe /StartPos=10,20 /StartSize=800,x /DPIScalingFactor=2";
+
+            Assert.Equal("/tmp/my dir|/tmp/df.log|de-DE|True|True|True|True|10,20|800,-1|2", Probe(args).output);
+        }
+
+        [Fact]
+        public void Close_of_a_copy_started_by_another_exits_at_once_with_the_code_passed()
+        {
+            Assert.Equal(("", 7), Probe("/StartedByMe 7"));
+        }
+
+        /// <summary>
+        /// The shell's folder dialog in the program; this one answers the folder it is given, or none.
+        /// </summary>
+        class FolderPicker : IFolderPicker
+        {
+            public static string Folder;
+            public DialogResult ShowDialog() => Folder == null ? DialogResult.Cancel : DialogResult.OK;
+            public string GetSelectedFolder() => Folder;
+        }
+
+        [Fact]
+        public void A_folder_chosen_with_the_button_or_dropped_is_searched()
+        {
+            TestApp.Start();
+            DependencyService.Register<IFolderPicker, FolderPicker>();
+            var views = new List<string>();
+            PropertyChangedEventHandler shown = (s, e) =>
+            {
+                if (e.PropertyName == nameof(MainPage.CurrentView)) views.Add(GlobalsCore.MainPage.CurrentView.GetType().Name);
+            };
+            GlobalsCore.MainPage.PropertyChanged += shown;
+            try
+            {
+                foreach (var dir in new[] { TestApp.MakeFolder(("a.bin", 20000, 1), ("sub/b.bin", 20000, 1)), TestApp.MakeFolder(("c.bin", 20000, 2)) })
+                {
+                    views.Clear();
+                    if (FolderPicker.Folder == null)
+                    {
+                        FolderPicker.Folder = dir;
+                        ViewModelManager.GetStartViewViewModel().BtnClickCommand.Execute(null);
+                    }
+                    else
+                    {
+                        UIEventAggregator.Invoke_DropWithValidPath(this, dir);
+                    }
+                    TestApp.WaitUntil(() => views.Count == 2);
+                    Assert.Equal(new[] { "ProgressView", "ResultView" }, views);
+                    Assert.Equal(Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(p => p),
+                        ModelManager.FileSystemHelper.FileList.Select(f => f.FilePath).OrderBy(p => p));
+                }
+
+                FolderPicker.Folder = null;
+                ViewModelManager.GetStartViewViewModel().BtnClickCommand.Execute(null);
+                var shownSoFar = new ManualResetEventSlim();
+                Device.BeginInvokeOnMainThread(shownSoFar.Set);
+                Assert.True(shownSoFar.Wait(10000));
+                Assert.Equal(2, views.Count);
+            }
+            finally
+            {
+                GlobalsCore.MainPage.PropertyChanged -= shown;
+            }
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace DuplicateFinder.Core.Tests
     /// <summary>
     /// Stands in for the platform part of Xamarin.Forms (the WPF platform in the program): work
     /// for the main thread runs in order on a thread of its own, as on WPF's dispatcher;
-    /// animations are off; the platform is named "Test", so the views take their non-WPF branches.
+    /// animations are off; the platform is named "Test" (the close probe sets "WPF"), so the views take their non-WPF branches.
     /// </summary>
     class TestPlatform : IPlatformServices, ISystemResourcesProvider
     {
@@ -49,7 +49,7 @@ namespace DuplicateFinder.Core.Tests
         }
 
         public bool IsInvokeRequired => Thread.CurrentThread != main_;
-        public string RuntimePlatform => "Test";
+        public string RuntimePlatform { get; set; } = "Test";
         public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
         public void BeginInvokeOnMainThread(Action action) => mainQueue_.Add(action);
         public Ticker CreateTicker() => new StillTicker();
