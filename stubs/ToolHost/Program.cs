@@ -6,7 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 
-namespace System_Ninja
+namespace ToolHost
 {
     internal static class Program
     {

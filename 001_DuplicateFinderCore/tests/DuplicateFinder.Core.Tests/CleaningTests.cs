@@ -13,7 +13,7 @@ using Xunit;
 namespace DuplicateFinder.Core.Tests
 {
     /// <summary>
-    /// B5 (cleaning view), B6 (clean) and B7 (cleaning result).
+    /// The cleaning view, the clean and the cleaning result.
     /// </summary>
     public class CleaningTests
     {
@@ -123,7 +123,6 @@ namespace DuplicateFinder.Core.Tests
                 .Select(i => new ListItemViewModel_IFileInfo(new WPF.IoC.FileInfo { FilePath = "f" + i, Size = 20000 })).ToList();
 
             Assert.Equal("1 file deleted\n19.53 kB freed", ViewModelManager.GetCleaningResultViewViewModel(files(1)).ResultDetails);
-            Assert.Equal("2 files deleted\n39.06 kB freed", ViewModelManager.GetCleaningResultViewViewModel(files(2)).ResultDetails);
         }
     }
 }

@@ -12,7 +12,7 @@ using Xunit;
 namespace DuplicateFinder.Core.Tests
 {
     /// <summary>
-    /// B3 (search) and B4 (results).
+    /// The search and its results.
     /// </summary>
     public class SearchTests
     {

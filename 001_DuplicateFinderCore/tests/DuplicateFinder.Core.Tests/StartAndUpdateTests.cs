@@ -19,7 +19,7 @@ using Xunit;
 namespace DuplicateFinder.Core.Tests
 {
     /// <summary>
-    /// B1 (command line), B9 (update download) and the size texts.
+    /// The start (command line, choice of a folder), the close, the update download and the size texts.
     /// </summary>
     public class StartAndUpdateTests
     {

@@ -140,7 +140,7 @@ namespace DuplicateFinder.ToolWindow.Tests
         }
 
         [Fact]
-        public void A1_GlobalScanListsEachLaterCopyBesideTheFirstFileSeenAndCounts()
+        public void GlobalScanListsEachLaterCopyBesideTheFirstFileSeenAndCounts()
         {
             // Subfolders are scanned before the folder's own files, so sub/one.txt is seen first.
             string first = File("sub/one.txt", "same");
@@ -165,7 +165,7 @@ namespace DuplicateFinder.ToolWindow.Tests
         }
 
         [Fact]
-        public void A1_ImageMusicAndLargeFileFiltersApply()
+        public void ImageMusicAndLargeFileFiltersApply()
         {
             string pic1 = File("p/1.jpg", "picture"), pic2 = File("2.jpg", "picture");
             string song1 = File("s/1.mp3", "song"), song2 = File("2.mp3", "song");
@@ -193,7 +193,7 @@ namespace DuplicateFinder.ToolWindow.Tests
         }
 
         [Fact]
-        public void A1_MissingFolderShowsTheMessageAndStartsNothing()
+        public void MissingFolderShowsTheMessageAndStartsNothing()
         {
             Next();
             Get<TextBox>("txtPath").Text = Path.Combine(root, "missing");
@@ -205,7 +205,7 @@ namespace DuplicateFinder.ToolWindow.Tests
         }
 
         [Fact]
-        public void A2_SpecifiedFileListsItsMatchesAndAMissingFileKeepsTheModePage()
+        public void SpecifiedFileListsItsMatchesAndAMissingFileKeepsTheModePage()
         {
             string chosen = File("chosen.dat", "match me");
             string copy = File("sub/copy.dat", "match me");
@@ -229,7 +229,7 @@ namespace DuplicateFinder.ToolWindow.Tests
         }
 
         [Fact]
-        public void A3_ChecksumMustBe32CharactersAndMatchesInAnyCase()
+        public void ChecksumMustBe32CharactersAndMatchesInAnyCase()
         {
             string match = File("sub/a.bin", "checksum content");
             File("b.bin", "something else");
@@ -248,7 +248,7 @@ namespace DuplicateFinder.ToolWindow.Tests
         }
 
         [Fact]
-        public void A4_DeleteRemovesOnlyTheSelectedRowsFilesFromTheChosenColumn()
+        public void DeleteRemovesOnlyTheSelectedRowsFilesFromTheChosenColumn()
         {
             File("a/1.txt", "A"); File("a2.txt", "A");
             File("b/1.txt", "B"); File("b2.txt", "B");
@@ -286,7 +286,7 @@ namespace DuplicateFinder.ToolWindow.Tests
         }
 
         [Fact]
-        public void A5_AFolderThatCannotBeOpenedReachesTheHostsErrorLogAndAlert()
+        public void AFolderThatCannotBeOpenedReachesTheHostsErrorLogAndAlert()
         {
             File("sub/1.txt", "x");
             File("2.txt", "x");
@@ -312,7 +312,7 @@ namespace DuplicateFinder.ToolWindow.Tests
         }
 
         [Fact]
-        public void A6_ExportWritesTheListedRows()
+        public void ExportWritesTheListedRows()
         {
             string a1 = File("a/1.txt", "A"), a2 = File("a2.txt", "A");
             string b1 = File("b/1.txt", "B"), b2 = File("b2.txt", "B");
@@ -329,7 +329,7 @@ namespace DuplicateFinder.ToolWindow.Tests
         }
 
         [Fact]
-        public void A7_CancelStopsTheScanStartAgainClearsAndBackReturns()
+        public void CancelStopsTheScanStartAgainClearsAndBackReturns()
         {
             for (int i = 0; i < 200; i++)
             {

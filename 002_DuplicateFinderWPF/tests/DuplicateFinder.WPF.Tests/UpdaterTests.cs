@@ -12,7 +12,7 @@ using Xunit;
 namespace DuplicateFinder.WPF.Tests
 {
     /// <summary>
-    /// B9: the Updater against the update server's stand-in, at the port the test settings' UpdateURL
+    /// The Updater against the update server's stand-in, at the port the test settings' UpdateURL
     /// names.
     /// </summary>
     public class UpdaterTests : IDisposable

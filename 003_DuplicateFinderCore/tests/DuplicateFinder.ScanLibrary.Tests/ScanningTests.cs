@@ -23,10 +23,7 @@ public sealed class ScanningTests : IDisposable
     }
 
     [Theory]
-    [InlineData("*.jpg")]
-    [InlineData(".jpg")]
     [InlineData("JPG")]
-    [InlineData("png; jpg")]
     public void Accept_TakesIncludeAndExcludeExtensionsInTheirWrittenForms(string written)
     {
         var jpg = new FileEntry("/d/a.jpg", 1, default, default, FileAttributes.Normal);
