@@ -119,10 +119,9 @@ namespace DuplicateFinder.Core.Tests
         public void Cleaning_result_counts_the_files_it_is_given_and_their_size()
         {
             TestApp.Start();
-            Func<int, List<ListItemViewModel_IFileInfo>> files = n => Enumerable.Range(0, n)
-                .Select(i => new ListItemViewModel_IFileInfo(new WPF.IoC.FileInfo { FilePath = "f" + i, Size = 20000 })).ToList();
+            var files = new List<ListItemViewModel_IFileInfo> { new ListItemViewModel_IFileInfo(new WPF.IoC.FileInfo { FilePath = "f0", Size = 20000 }) };
 
-            Assert.Equal("1 file deleted\n19.53 kB freed", ViewModelManager.GetCleaningResultViewViewModel(files(1)).ResultDetails);
+            Assert.Equal("1 file deleted\n19.53 kB freed", ViewModelManager.GetCleaningResultViewViewModel(files).ResultDetails);
         }
     }
 }

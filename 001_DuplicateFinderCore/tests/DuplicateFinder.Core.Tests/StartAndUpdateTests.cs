@@ -81,23 +81,19 @@ namespace DuplicateFinder.Core.Tests
             GlobalsCore.MainPage.PropertyChanged += shown;
             try
             {
-                foreach (var dir in new[] { TestApp.MakeFolder(("a.bin", 20000, 1), ("sub/b.bin", 20000, 1)), TestApp.MakeFolder(("c.bin", 20000, 2)) })
+                void Searched(string dir, Action start)
                 {
                     views.Clear();
-                    if (FolderPicker.Folder == null)
-                    {
-                        FolderPicker.Folder = dir;
-                        ViewModelManager.GetStartViewViewModel().BtnClickCommand.Execute(null);
-                    }
-                    else
-                    {
-                        UIEventAggregator.Invoke_DropWithValidPath(this, dir);
-                    }
+                    start();
                     TestApp.WaitUntil(() => views.Count == 2);
                     Assert.Equal(new[] { "ProgressView", "ResultView" }, views);
                     Assert.Equal(Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(p => p),
                         ModelManager.FileSystemHelper.FileList.Select(f => f.FilePath).OrderBy(p => p));
                 }
+                FolderPicker.Folder = TestApp.MakeFolder(("a.bin", 20000, 1), ("sub/b.bin", 20000, 1));
+                Searched(FolderPicker.Folder, () => ViewModelManager.GetStartViewViewModel().BtnClickCommand.Execute(null));
+                var dropped = TestApp.MakeFolder(("c.bin", 20000, 2));
+                Searched(dropped, () => UIEventAggregator.Invoke_DropWithValidPath(this, dropped));
 
                 FolderPicker.Folder = null;
                 ViewModelManager.GetStartViewViewModel().BtnClickCommand.Execute(null);
