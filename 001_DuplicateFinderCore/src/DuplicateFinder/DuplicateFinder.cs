@@ -1212,9 +1212,9 @@ namespace DuplicateFinder
         /// </summary>
         public void ScanFiles(string rootFolder, string fileExtension)
         {
-            // An exception anywhere in this folder, from listing, reading or hashing, ends the
-            // scan of this folder and everything left in it. It is logged, and the caller then
-            // carries on with the next sibling folder.
+            // An exception from listing this folder ends the scan of this folder and everything
+            // left in it. It is logged, and the caller then carries on with the next sibling
+            // folder. A file that can't be read is logged and skipped.
             try
             {
                 string[] directories = Directory.GetDirectories(rootFolder);
@@ -1256,7 +1256,18 @@ namespace DuplicateFinder
                             continue;
                         }
                     }
-                    string hash = GetMD5(filename);
+                    string hash;
+                    try
+                    {
+                        hash = GetMD5(filename);
+                    }
+                    catch (Exception ex)
+                    {
+                        ProjectData.SetProjectError(ex);
+                        API.write_error(ex);
+                        ProjectData.ClearProjectError();
+                        continue;
+                    }
                     if (boxDuplicates.Checked)
                     {
                         // Each entry has the form "hash|path", e.g. "d41d…7e|C:\a.txt". A prefix
@@ -1348,6 +1359,7 @@ namespace DuplicateFinder
             // compares it with the translated "Cancel" to choose between cancelling and starting
             // again.
             CancelScanToolStripMenuItem.Text = get_string("Start Again");
+            CancelScanToolStripMenuItem.Enabled = true;
             hash_list.Clear();
             API.start_progress_marquee(false);
         }
@@ -1558,6 +1570,8 @@ namespace DuplicateFinder
                 AnalysisWorker.CancelAsync();
                 AnalysisWorker.Dispose();
                 CancelScanToolStripMenuItem.Text = get_string("Start Again");
+                // The worker ends its current subtree first; scan_completed enables Start Again.
+                CancelScanToolStripMenuItem.Enabled = false;
             }
             else
             {
@@ -1584,7 +1598,7 @@ namespace DuplicateFinder
 
         /// <summary>
         /// Deletes the file in column index (0 = left, 1 = right) for every selected row. If
-        /// File.Delete throws, the error is logged and the row is still removed from the list.
+        /// File.Delete throws, the error is logged and the row stays in the list.
         /// </summary>
         private void delete_duplicate_files(int index)
         {
@@ -1601,6 +1615,7 @@ namespace DuplicateFinder
                     try
                     {
                         File.Delete(filename);
+                        item.Remove();
                     }
                     catch (Exception ex)
                     {
@@ -1609,7 +1624,6 @@ namespace DuplicateFinder
                         API.write_error(exception);
                         ProjectData.ClearProjectError();
                     }
-                    item.Remove();
                 }
                 // Pumps the message queue after more than 100 deletions, so the form keeps
                 // repainting during a long batch.

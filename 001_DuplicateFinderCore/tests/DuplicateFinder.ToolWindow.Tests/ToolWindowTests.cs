@@ -162,6 +162,17 @@ namespace DuplicateFinder.ToolWindow.Tests
             // A scan that finds nothing does not keep the previous scan's count.
             Scan(Directory.CreateDirectory(Path.Combine(root, "empty")).FullName);
             Assert.Equal("0 Files Scanned", List.Columns[0].Text);
+
+            // A file that can't be read is skipped; the rest of its folder is still scanned.
+            for (int i = 0; i < 20; i++)
+            {
+                File("many/" + i + ".txt", "many");
+            }
+            using (System.IO.File.Open(Path.Combine(root, "many", "locked.bin"), FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+            {
+                Scan(Path.Combine(root, "many"));
+            }
+            Assert.Equal(20, Scanned());
         }
 
         [Fact]
@@ -344,6 +355,9 @@ namespace DuplicateFinder.ToolWindow.Tests
             Get<Button>("btnScan").PerformClick();
             Menu("CancelScanToolStripMenuItem").PerformClick();
             Assert.Equal("Start Again", Menu("CancelScanToolStripMenuItem").Text);
+            // Until the cancelled scan has ended, Start Again does nothing, so no new scan meets the busy worker.
+            Menu("CancelScanToolStripMenuItem").PerformClick();
+            Assert.Equal("pnlResults", Front);
             Pump(() => Get<Button>("btnScan").Text == "Scan for duplicates");
             Assert.True(Scanned() < 200);
             Assert.True(List.Items.Count < 199);

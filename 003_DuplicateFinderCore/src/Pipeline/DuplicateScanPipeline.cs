@@ -137,7 +137,7 @@ public sealed class DuplicateScanPipeline
         long hashedCount = 0;
 
         // Every candidate gets a partial hash, or a full hash when the file is
-        // small or a full hash is already cached.
+        // small.
         var partialResults = new System.Collections.Concurrent.ConcurrentBag<(FileEntry Entry, FileHashes Hashes, bool IsFinal)>();
         await Parallel.ForEachAsync(
             candidates,
@@ -147,8 +147,9 @@ public sealed class DuplicateScanPipeline
                 // Files too small to need a full hash are fully hashed straight away, so their
                 // result is final.
                 var small = !_detection.RequiresFullHash(entry.Length, partialLength);
-                // A cached full hash skips partial hashing entirely and counts as final.
-                if (_cache.TryGetHash(entry, HashKind.Full, partialLength, out var cachedFull))
+                // A small file's cached full hash skips hashing entirely and counts as final. A larger
+                // file still takes its partial hash, so it clusters with uncached copies of its size.
+                if (small && _cache.TryGetHash(entry, HashKind.Full, partialLength, out var cachedFull))
                 {
                     partialResults.Add((entry, cachedFull, true));
                     var doneCached = Interlocked.Increment(ref hashedCount);

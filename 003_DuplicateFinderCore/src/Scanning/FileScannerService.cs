@@ -36,7 +36,8 @@ public sealed partial class FileScannerService : IFileScannerService
             FullMode = BoundedChannelFullMode.Wait
         });
 
-        var producer = ProduceAsync(request, channel.Writer, cancellationToken);
+        using var stop = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+        var producer = ProduceAsync(request, channel.Writer, stop.Token);
 
         try
         {
@@ -47,10 +48,11 @@ public sealed partial class FileScannerService : IFileScannerService
         }
         finally
         {
-            // Completing the writer here lets the producer finish if the consumer stops early;
-            // awaiting it afterwards surfaces no unobserved task and keeps scanning from outliving
-            // the enumeration.
+            // Completing the writer and cancelling the producer here lets it finish if the consumer
+            // stops early; awaiting it afterwards surfaces no unobserved task and keeps scanning from
+            // outliving the enumeration.
             channel.Writer.TryComplete();
+            stop.Cancel();
             await producer.ConfigureAwait(false);
         }
     }

@@ -100,9 +100,14 @@ public static partial class ManagedDirectoryWalker
                         {
                             var normalizedChild = Path.GetFullPath(child);
                             if (filter.ShouldSkipDirectory(normalizedChild)) continue;
+                            // A link is also remembered by the folder it leads to, so one pointing
+                            // back at an ancestor is not walked again under an ever longer path.
+                            string? target = null;
+                            if ((attrs & FileAttributes.ReparsePoint) != 0 &&
+                                !TryRead(child, path => Directory.ResolveLinkTarget(path, returnFinalTarget: true)?.FullName, logger, accessRecovery, cancellationToken, out target)) continue;
                             // Subdirectories are queued rather than walked at once, so the current
                             // listing is released first.
-                            if (seenDirectories.Add(normalizedChild)) stack.Push(normalizedChild);
+                            if (seenDirectories.Add(normalizedChild) && (target is null || seenDirectories.Add(target))) stack.Push(normalizedChild);
                             continue;
                         }
 

@@ -38,6 +38,22 @@ public sealed class HashingTests : IDisposable
     }
 
     [Fact]
+    public async Task Cache_FullHashFromAnEarlierRun_StillGroupsWithANewCopy()
+    {
+        var content = Bytes(200_000, 5);
+        _tree.Write("files/a.bin", content);
+        _tree.Write("files/b.bin", content);
+        var request = new ScanRequest { Roots = [_tree.Path("files")] };
+        using var cache = Cache(_tree.Path("cache/hashes.json"));
+        await RunAsync(request, cache: cache);
+        _tree.Write("files/c.bin", content);
+
+        var result = await RunAsync(request, cache: cache);
+
+        Assert.Equal(3, Assert.Single(result.Groups).Files.Count);
+    }
+
+    [Fact]
     public void Cache_AnswersAfterReload_ButNotForAFileChangedSince()
     {
         var path = _tree.Write("f.bin", Bytes(1000, 2));

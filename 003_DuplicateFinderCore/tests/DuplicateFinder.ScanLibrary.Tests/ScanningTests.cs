@@ -22,6 +22,17 @@ public sealed class ScanningTests : IDisposable
         Assert.Equal([nested, top], paths.Order());
     }
 
+    [Fact]
+    public async Task EnumerateAsync_WalksALinkBackToAnAncestorOnce()
+    {
+        var file = _tree.Write("sub/f.txt", [1]);
+        Directory.CreateSymbolicLink(_tree.Path("sub/up"), _tree.Root);
+
+        var paths = await EnumerateAsync(new ScanRequest { Roots = [_tree.Root], IncludeReparsePoints = true });
+
+        Assert.Equal([file], paths);
+    }
+
     [Theory]
     [InlineData("JPG")]
     public void Accept_TakesIncludeAndExcludeExtensionsInTheirWrittenForms(string written)
