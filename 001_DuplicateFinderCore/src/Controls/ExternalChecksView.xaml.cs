@@ -34,6 +34,7 @@ namespace DuplicateFinder.Core.Controls
 
         private void ExternalChecksCompleted(object sender, bool success)
         {
+            ModelEventAggregator.ExternalChecksCompleted -= ExternalChecksCompleted;
             if (success)
             {
                 BuildResults();

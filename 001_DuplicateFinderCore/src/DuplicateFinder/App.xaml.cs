@@ -120,9 +120,9 @@ namespace DuplicateFinder
 						window.HideTaskbarIcon ();
 
 						// Runs off the UI thread. It polls until the elevated process has a main
-						// window, then waits 1.5 s more before this window is hidden.
+						// window or has ended, then waits 1.5 s more before this window is hidden.
 						await Task.Factory.StartNew ( () => {
-							while ( p.MainWindowHandle == IntPtr.Zero ) {
+							while ( p.MainWindowHandle == IntPtr.Zero && !p.HasExited ) {
 								Thread.Sleep(100);
 							}
 							Thread.Sleep(1500);

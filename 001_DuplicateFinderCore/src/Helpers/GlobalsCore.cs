@@ -126,10 +126,10 @@ namespace DuplicateFinder.Core.Helpers
 
             var ass = Assembly.GetEntryAssembly();
             var id = identifier(ass);
-            // The entry assembly is tried first and the core assembly is the fallback. The stream
-            // opened here is only used for the check. The stream for the image is opened again,
-            // lazily, in the delegate below.
-            if (ass.GetManifestResourceStream(id) == null) //search in core project
+            // The entry assembly is tried first and the core assembly is the fallback. Only the
+            // resource's info is read for the check. The stream for the image is opened lazily,
+            // in the delegate below.
+            if (ass.GetManifestResourceInfo(id) == null) //search in core project
             {
                 ass = typeof(GlobalsCore).Assembly;
                 id = identifier(ass);
@@ -218,7 +218,8 @@ namespace DuplicateFinder.Core.Helpers
                         {
                             int pos = arg.IndexOf("=") + 1;
                             String parms = arg.Substring(pos, arg.Length - pos);
-                            // Throws ArgumentOutOfRangeException if the value has no comma.
+                            // A value with no comma gives only the first part.
+                            if (!parms.Contains(",")) parms += ",";
                             string firstVal = parms.Substring(0, parms.IndexOf(","));
                             string secondVal = parms.Substring(parms.IndexOf(",")+1, parms.Length - (parms.IndexOf(",")+1));
                             int width = 0;
@@ -237,6 +238,7 @@ namespace DuplicateFinder.Core.Helpers
                         {
                             int pos = arg.IndexOf("=") + 1;
                             String parms = arg.Substring(pos, arg.Length - pos);
+                            if (!parms.Contains(",")) parms += ",";
                             string firstVal = parms.Substring(0, parms.IndexOf(","));
                             string secondVal = parms.Substring(parms.IndexOf(",")+1, parms.Length - (parms.IndexOf(",")+1));
                             int width = 0;

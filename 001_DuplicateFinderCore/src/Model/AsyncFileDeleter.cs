@@ -28,11 +28,12 @@ namespace DuplicateFinder.Core.Model
         }
 
         /// <summary>
-        /// Files must be non-empty to be counted for progress; each call replaces task_ but shares
-        /// the one token source.
+        /// Files must be non-empty to be counted for progress; each call replaces task_ and the
+        /// token source, so a cancelled run does not stop the next one.
         /// </summary>
         public void StartRemovalOf(List<IFileInfo> Files)
         {
+            cancelation_ = new CancellationTokenSource();
             task_ = Task.Factory.StartNew(() =>
             {
                 ulong i = 0;
@@ -77,7 +78,6 @@ namespace DuplicateFinder.Core.Model
 
         private void ReportProgress(double progress, ulong deletedFilesCount, IFileInfo currentDeletedFile)
         {
-            // After Cancel the token stays cancelled, so a later run stops at its first file.
             cancelation_.Token.ThrowIfCancellationRequested();
             var p = new ModelEventAggregator.Progress_FileRemoval();
             p.Progress = progress;

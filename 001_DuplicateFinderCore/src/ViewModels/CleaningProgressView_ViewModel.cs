@@ -61,9 +61,8 @@ namespace DuplicateFinder.Core.ViewModels
         {
             this.FileInfoVMs = fileInfoVMs;
 
-            // These are static events and nothing here unsubscribes, so every instance of this
-            // view model stays registered and gets the progress and completion of later deletions
-            // too.
+            // These are static events; DeleteFilesComplete unsubscribes, so this view model does
+            // not get the progress and completion of later deletions.
             ModelEventAggregator.DeleteFilesProgressChanged += DeleteFilesProgressChanged;
             ModelEventAggregator.DeleteFilesComplete += DeleteFilesComplete;
 
@@ -80,6 +79,8 @@ namespace DuplicateFinder.Core.ViewModels
 
         private async void DeleteFilesComplete(object sender, bool success)
         {
+            ModelEventAggregator.DeleteFilesProgressChanged -= DeleteFilesProgressChanged;
+            ModelEventAggregator.DeleteFilesComplete -= DeleteFilesComplete;
 			// A failed or cancelled run goes back to the cleaning view only while duplicates are
 			// still known; otherwise it falls through to the result view.
 			if (success == false && ModelManager.Algorithms.Duplicates.Count > 0)

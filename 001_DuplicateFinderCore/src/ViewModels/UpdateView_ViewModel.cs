@@ -47,16 +47,14 @@ namespace DuplicateFinder.Core.ViewModels
         }
 
         /// <summary>
-        /// Each call attaches the updater handlers again, so calling it more than once repeats
-        /// every progress and completion callback.
+        /// The updater handlers are attached once, however often this is called.
         /// </summary>
         public async void StartDownloadAsync()
         {
+            ModelManager.Updater.ProgressChanged -= Updater_ProgressChanged;
             ModelManager.Updater.ProgressChanged += Updater_ProgressChanged;
-            ModelManager.Updater.DownloadComplete += (_, e) =>
-            {
-                DownloadComplete?.Invoke(this, e);
-            };
+            ModelManager.Updater.DownloadComplete -= Updater_DownloadComplete;
+            ModelManager.Updater.DownloadComplete += Updater_DownloadComplete;
 
             try
             {
@@ -64,10 +62,15 @@ namespace DuplicateFinder.Core.ViewModels
             }
             catch (Exception exc)
             {
-                // Download failures are only logged. The view gets no completion event from this
-                // path.
+                // The failure is logged and handed to the view as the download's completion.
                 Log.Exception(exc, "StartDownloadAsync Exception: ");
+                DownloadComplete?.Invoke(this, new AsyncCompletedEventArgs(exc, exc is OperationCanceledException, null));
             }
+        }
+
+        private void Updater_DownloadComplete(object sender, AsyncCompletedEventArgs e)
+        {
+            DownloadComplete?.Invoke(this, e);
         }
 
         public void CancelDownloadAsync()

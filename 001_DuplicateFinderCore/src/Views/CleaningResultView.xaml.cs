@@ -42,10 +42,9 @@ namespace DuplicateFinder.Core.Views
         }
 
         /// <summary>
-        /// Runs on every layout pass. If checks are still running, each pass subscribes again and
-        /// nothing here ever unsubscribes, so the handler can run more than once. If checks
-        /// finished, the result is shown at once; a null manager makes the comparison false and
-        /// only subscribes.
+        /// Runs on every layout pass. If checks are still running, the handler is subscribed once;
+        /// it unsubscribes when it runs. If checks finished, the result is shown at once; a null
+        /// manager makes the comparison false and only subscribes.
         /// </summary>
         private void CleaningResultView_LayoutChanged(object sender, EventArgs e)
         {
@@ -55,11 +54,13 @@ namespace DuplicateFinder.Core.Views
                 return;
             }
 
+            ModelEventAggregator.ExternalChecksCompleted -= ExternalChecksCompleted;
             ModelEventAggregator.ExternalChecksCompleted += ExternalChecksCompleted;
         }
 
         void ExternalChecksCompleted(object sender, bool e)
         {
+            ModelEventAggregator.ExternalChecksCompleted -= ExternalChecksCompleted;
             // Completion can be raised off the UI thread, and the panel can only be positioned and
             // shown on the main thread.
             Device.BeginInvokeOnMainThread(() =>

@@ -63,7 +63,7 @@ namespace DuplicateFinder.Core.Views
             {
                 lblSatus.Text = e.Error.Message;
             }
-            else
+            else if (!e.Cancelled)
             {
                 btnMain.IsEnabled = true;
                 btnMain.Caption = AppStrings.UpdateView_InstallUpdate;

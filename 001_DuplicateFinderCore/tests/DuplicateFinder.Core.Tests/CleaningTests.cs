@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using DuplicateFinder.Core.Controls;
 using DuplicateFinder.Core.Events;
 using DuplicateFinder.Core.Helpers;
+using DuplicateFinder.Core.Model;
 using DuplicateFinder.Core.ViewModels;
 using DuplicateFinder.Core.ViewModels.ListView;
 using Xunit;
@@ -77,9 +79,13 @@ namespace DuplicateFinder.Core.Tests
             var progress = new List<double>();
             var completed = new List<bool>();
             EventHandler<ModelEventAggregator.Progress_FileRemoval> onProgress = (s, e) => progress.Add(e.Progress);
-            EventHandler<bool> onComplete = (s, ok) => completed.Add(ok);
+            // Queued to the main thread, so the views that earlier handlers asked for are shown by then.
+            EventHandler<bool> onComplete = (s, ok) => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => completed.Add(ok));
+            var cleaningViews = 0;
+            PropertyChangedEventHandler onView = (s, e) => cleaningViews += e.PropertyName == nameof(MainPage.CurrentView) && GlobalsCore.MainPage.CurrentView is Views.CleaningView ? 1 : 0;
             ModelEventAggregator.DeleteFilesProgressChanged += onProgress;
             ModelEventAggregator.DeleteFilesComplete += onComplete;
+            GlobalsCore.MainPage.PropertyChanged += onView;
             try
             {
                 vm.DeleteFilesCommand.Execute(null);
@@ -99,19 +105,38 @@ namespace DuplicateFinder.Core.Tests
                 completed.Clear();
                 vm.DeleteFilesCommand.Execute(null);
                 TestApp.WaitUntil(() => progress.Count > 0);
+                ModelEventAggregator.DeleteFilesComplete -= onComplete;
+                ModelEventAggregator.DeleteFilesComplete += onComplete;
+                cleaningViews = 0;
                 Assert.True(ViewModelManager.GetCleaningProgressViewViewModel().StartCancel());
                 TestApp.WaitUntil(() => completed.Count > 0 && GlobalsCore.MainPage.CurrentView is Views.CleaningView view && view.BindingContext != vm);
                 Assert.Equal(new[] { false }, completed);
+                // Only this clean's view model answers, not the earlier clean's.
+                Assert.Equal(1, cleaningViews);
                 var left = Directory.GetFiles(dir);
                 Assert.InRange(left.Length, 2, 8);
                 var rebuilt = ViewModelManager.GetCleaningViewViewModel();
                 Assert.NotSame(vm, rebuilt);
                 Assert.Equal(left.OrderBy(p => p), rebuilt.FileInfoViewModels.Select(f => f.FileInfo.FilePath).OrderBy(p => p));
+
+                // A deleter cancelled once deletes the whole list of its next run.
+                var deleter = new AsyncFileDeleter();
+                var files = Directory.GetFiles(TestApp.MakeFolder(("g0", 10, 4), ("g1", 10, 5), ("g2", 10, 6), ("g3", 10, 7)))
+                    .Select(p => (IoC.IFileInfo)new WPF.IoC.FileInfo { FilePath = p }).ToList();
+                completed.Clear();
+                deleter.StartRemovalOf(files);
+                deleter.Cancel();
+                TestApp.WaitUntil(() => completed.Count == 1);
+                deleter.StartRemovalOf(files);
+                TestApp.WaitUntil(() => completed.Count == 2);
+                Assert.Equal(new[] { false, true }, completed);
+                Assert.DoesNotContain(files, f => System.IO.File.Exists(f.FilePath));
             }
             finally
             {
                 ModelEventAggregator.DeleteFilesProgressChanged -= onProgress;
                 ModelEventAggregator.DeleteFilesComplete -= onComplete;
+                GlobalsCore.MainPage.PropertyChanged -= onView;
             }
         }
 

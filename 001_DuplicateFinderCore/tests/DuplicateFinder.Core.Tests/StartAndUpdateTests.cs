@@ -109,6 +109,58 @@ namespace DuplicateFinder.Core.Tests
         }
 
         /// <summary>
+        /// The program's process helper starts an elevated copy; this one starts a copy that ends at
+        /// once with exit code 1, before it shows a window.
+        /// </summary>
+        class ElevatedCopy : IWPFProcess
+        {
+            public static string Args;
+            public bool IsAdmin { get; set; }
+            public Process Elevate(string CommandLineArgs)
+            {
+                Args = CommandLineArgs;
+                return Process.Start("sh", "-c \"exit 1\"");
+            }
+        }
+
+        /// <summary>
+        /// The program's main window; this one records what is done with it.
+        /// </summary>
+        class MainWindow : IWPFMainWindow
+        {
+            public static readonly List<string> Calls = new List<string>();
+            public double DPIFactor => 1;
+            public System.Drawing.Size Position => new System.Drawing.Size(10, 20);
+            public System.Drawing.Size Size => new System.Drawing.Size(800, 600);
+            public void HideTaskbarIcon() => Calls.Add("hide");
+            public void ShowTaskbarIcon() => Calls.Add("show");
+            public void SetWindowState(WPFWindowState WindowState) => Calls.Add(WindowState.ToString());
+            public void Activate() => Calls.Add("activate");
+            public void RunCloseAnimation(EventHandler AnimationCompleted) { }
+        }
+
+        [Fact]
+        public void Without_admin_rights_an_elevated_copy_searches_and_this_window_returns_when_it_ends_with_code_1()
+        {
+            TestApp.Start();
+            DependencyService.Register<IWPFProcess, ElevatedCopy>();
+            DependencyService.Register<IWPFMainWindow, MainWindow>();
+            var platform = (TestPlatform)Device.PlatformServices;
+            platform.RuntimePlatform = "WPF";
+            try
+            {
+                TestApp.Start().StartDuplicateSearch("/tmp/my dir/");
+                TestApp.WaitUntil(() => MainWindow.Calls.Contains("activate"));
+            }
+            finally
+            {
+                platform.RuntimePlatform = "Test";
+            }
+            Assert.Equal(" /NoSplashScreen /StartedByMe /SearchPath=\"/tmp/my dir/\" /StartPos=10,20 /StartSize=800,600 /NoCheckForUpdate", ElevatedCopy.Args);
+            Assert.Equal(new[] { "hide", "show", "Minimized", "hide", "show", "Normal", "activate" }, MainWindow.Calls);
+        }
+
+        /// <summary>
         /// The program's updater downloads from the update server; this one reports two steps.
         /// </summary>
         class SteppingUpdater : IUpdater
@@ -133,6 +185,14 @@ namespace DuplicateFinder.Core.Tests
             public void ExecuteUpdate(UpdateInfo updateInfo) { }
         }
 
+        /// <summary>
+        /// An updater whose download fails.
+        /// </summary>
+        class FailingUpdater : SteppingUpdater, IUpdater
+        {
+            Task IUpdater.StartDownloadAsync(UpdateInfo updateInfo) => Task.Run(() => throw new WebException("The remote server returned an error: (404) Not Found."));
+        }
+
         [Fact]
         public void Update_view_shows_the_download_progress_and_speed()
         {
@@ -150,6 +210,14 @@ namespace DuplicateFinder.Core.Tests
             Assert.Equal(new[] { "768 Byte of 3.00 kB", "3.00 kB of 3.00 kB" }, texts);
             Assert.Equal(1.0, vm.DownloadProgressValue);
             Assert.Matches(@"^\d+\.\d\d kB/s$", vm.DownloadSpeed);
+
+            // A failed download reaches the view as the completion, with its error.
+            DependencyService.Register<IUpdater, FailingUpdater>();
+            AsyncCompletedEventArgs failed = null;
+            vm.DownloadComplete += (s, e) => failed = e;
+            vm.StartDownloadAsync();
+            TestApp.WaitUntil(() => failed != null);
+            Assert.IsType<WebException>(failed.Error);
         }
 
         [Fact]

@@ -72,6 +72,10 @@ namespace DuplicateFinder.WPF.Controls
             imgDeleteSelection.Width = size.Width;
             imgDeleteSelection.Height = size.Height;
             EventAggregator.WindowSizeChanged += EventAggregator_WindowSizeChanged;
+            // The event is static, so the handler is removed while the control is out of the
+            // window and added again, once, when it returns.
+            Unloaded += (s, e) => EventAggregator.WindowSizeChanged -= EventAggregator_WindowSizeChanged;
+            Loaded += (s, e) => { EventAggregator.WindowSizeChanged -= EventAggregator_WindowSizeChanged; EventAggregator.WindowSizeChanged += EventAggregator_WindowSizeChanged; };
 		}
 
 		private void EventAggregator_WindowSizeChanged(object sender, SizeChangedEventArgs e)

@@ -96,11 +96,13 @@ namespace DuplicateFinder.WPF.Controls
                 {
                     // Hide information text label.
                     this.ProgressTextBlock.Visibility = Visibility.Hidden;
+                    if (this.IsLoaded) StartMarqueeAnimation();
                 }
                 else
                 {
                     // Show information text label since we want something to represent the status of a normal progress bar.
                     this.ProgressTextBlock.Visibility = Visibility.Visible;
+                    if (_marqueeAnimationRunning) StopMarqueeAnimation();
                 }
             }
         }
@@ -121,9 +123,9 @@ namespace DuplicateFinder.WPF.Controls
         {
             this.BuildLayout();
 
-            // The marquee always starts on load; the ProgressBarStyle setter only shows or hides
-            // the label.
-            StartMarqueeAnimation();
+            // Only the marquee style spins; a normal progress bar shows its value. Once loaded,
+            // the ProgressBarStyle setter starts or stops the spin.
+            if (this.ProgressBarStyle == ProgressStyle.Marquee) StartMarqueeAnimation();
         }
 
         private bool _marqueeAnimationRunning;

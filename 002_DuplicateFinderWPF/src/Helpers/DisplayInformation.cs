@@ -36,6 +36,8 @@ namespace DuplicateFinder.WPF.Helpers
                     // 1440 gives 1.5.
                     int LogicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.VERTRES);
                     int PhysicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.DESKTOPVERTRES);
+                    g.ReleaseHdc(desktop);
+                    g.Dispose();
 
                     dpiScalingFactor_ = (double)PhysicalScreenHeight / (double)LogicalScreenHeight;
 

@@ -41,10 +41,10 @@ namespace DuplicateFinder.WPF.IoC
         {
             // The instance is destroyed before FreeLibrary, because the destroy function lives
             // inside the DLL and is unmapped once the library is freed.
-            if (_hDll != IntPtr.Zero && ModuleInstance != IntPtr.Zero)
+            if (_hDll != IntPtr.Zero)
             {
                 IntPtr pProc = NativeMethods.GetProcAddress(_hDll, "DestroyInstanceOfModule");
-                if (pProc != IntPtr.Zero)
+                if (pProc != IntPtr.Zero && ModuleInstance != IntPtr.Zero)
                 {
                     DestroyInstanceOfModuleDelegate del = (DestroyInstanceOfModuleDelegate)Marshal.GetDelegateForFunctionPointer(pProc, typeof(DestroyInstanceOfModuleDelegate));
                     del(ModuleInstance);
@@ -387,7 +387,8 @@ namespace DuplicateFinder.WPF.IoC
         {
             var result = false;
 
-            // Reads the 32-bit uninstall view of HKLM, without write access.
+            // Reads the 32-bit uninstall view of HKLM, without write access. Where that view does
+            // not exist, as on 32-bit Windows, the key is null and no product is found.
             var myRegistry = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall", false);
 
             var Products = new string[] { "zallevio POWER SUITE_is1",
@@ -408,7 +409,7 @@ namespace DuplicateFinder.WPF.IoC
 
             foreach (var productkey in Products)
             {
-                var key = myRegistry.OpenSubKey(productkey);
+                var key = myRegistry?.OpenSubKey(productkey);
                 if (key != null)
                 {
                     // The quotes are trimmed because UninstallString is usually a quoted path. A
@@ -426,6 +427,7 @@ namespace DuplicateFinder.WPF.IoC
                     }
                 }
             }
+            myRegistry?.Close();
             return result;
         }
         #endregion Methods

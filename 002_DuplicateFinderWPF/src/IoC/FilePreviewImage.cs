@@ -25,9 +25,17 @@ namespace DuplicateFinder.WPF.IoC
                     {
                         ShellFile File = ShellFile.FromFilePath(FilePath);
 
-                        var shellImage = File.Thumbnail.ExtraLargeBitmapSource;
-                        // The thumbnail bitmap is taken before the shell file is disposed.
-                        File.Dispose();
+                        BitmapSource shellImage;
+                        // The thumbnail bitmap is taken before the shell file is disposed, which
+                        // happens also when taking it throws.
+                        try
+                        {
+                            shellImage = File.Thumbnail.ExtraLargeBitmapSource;
+                        }
+                        finally
+                        {
+                            File.Dispose();
+                        }
 
                         // Encoding to PNG turns the WPF bitmap into bytes that Xamarin.Forms can
                         // load. It runs on the same worker thread that created the bitmap.

@@ -80,8 +80,8 @@ namespace DuplicateFinder.WPF.IoC
 
         /// <summary>
         /// Cancellation is only noticed at the two ReportProgress calls, so the loop over files is
-        /// never interrupted midway. Any other exception is logged, the completed event is not
-        /// raised, and the partial list is returned.
+        /// never interrupted midway. Any other exception is logged, the completed event is raised
+        /// with false, and the partial list is returned.
         /// </summary>
         public ConcurrentBag<IFileInfo> GetFileList(string folderPath)
         {
@@ -133,6 +133,7 @@ namespace DuplicateFinder.WPF.IoC
             catch (Exception ex)
             {
                 Logger.Instance.Exception(ex, "Exception in GetFileListFast: ");
+                ModelEventAggregator.Invoke_GetFileListCompleted(this, false);
             }
 
             return FileList;
@@ -183,9 +184,10 @@ namespace DuplicateFinder.WPF.IoC
                     PATH_ = Regex.Replace(PATH_, @"\\\\.\\", ""); //\\.\ entfernen
                     PATH_ = PATH_.Replace(@"\\", @"\");
 
-                    // This is a case-sensitive substring test. The trailing separator added in
-                    // GetFileListAsync keeps "C:\Data\" from matching "C:\Data2\".
-                    if (PATH_.Contains(folderPath))
+                    // This substring test ignores case, as Windows paths do, so "c:\data\" finds
+                    // "C:\Data\". The trailing separator added in GetFileListAsync keeps "C:\Data\"
+                    // from matching "C:\Data2\".
+                    if (PATH_.IndexOf(folderPath, StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         FI_.FilePath = PATH_;    //Pfad inkl. Datei
                         FI_.FullDirPath = new System.IO.FileInfo(PATH_).Directory.FullName;  //Pfade zum Ordner
@@ -246,6 +248,7 @@ namespace DuplicateFinder.WPF.IoC
             catch (Exception ex)
             {
                 Logger.Instance.Exception(ex, "Exception in GetFileList: ");
+                ModelEventAggregator.Invoke_GetFileListCompleted(this, false);
             }
 
             return FileList;

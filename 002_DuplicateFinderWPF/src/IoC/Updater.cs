@@ -126,7 +126,11 @@ namespace DuplicateFinder.WPF.IoC
                 string Response = null;
                 try
                 {
-                    Response = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream()).ReadToEnd();
+                    using (var response = (HttpWebResponse)request.GetResponse())
+                    using (var reader = new StreamReader(response.GetResponseStream()))
+                    {
+                        Response = reader.ReadToEnd();
+                    }
                 }
                 catch (WebException ex)
                 {
@@ -205,9 +209,9 @@ namespace DuplicateFinder.WPF.IoC
 
                 log_.Info(string.Format("Update found ({0})", version_str));
 
-                // An UpdateInfo is built unless version or url is the empty string. fileSize stays
-                // 0 when the attribute is missing or not numeric.
-                if (version_str != "" && url != "")
+                // An UpdateInfo is built unless version or url is missing or the empty string.
+                // fileSize stays 0 when the attribute is missing or not numeric.
+                if (!string.IsNullOrEmpty(version_str) && !string.IsNullOrEmpty(url))
                 {
                     // modify dowloaded filename: whithe version number
                     string filename = Path.GetFileName(version_str + "_" + GlobalsCore.MainExeFileName);

@@ -73,6 +73,7 @@ namespace DuplicateFinder.WPF.Renderers
                     _button.MouseStatesImage.Default = RendererHelpers.GetBitmap(Element.MouseStatesImage.Default);
                     _button.MouseStatesImage.MouseOver = RendererHelpers.GetBitmap(Element.MouseStatesImage.MouseOver);
                     _button.MouseStatesImage.MouseDown = RendererHelpers.GetBitmap(Element.MouseStatesImage.MouseDown);
+                    _button.MouseStatesImage.Disabled = RendererHelpers.GetBitmap(Element.MouseStatesImage.Disabled);
 
                     _button.BorderBrushes.Default = RendererHelpers.ConvertToBrush(Element.BorderColors.Default);
                     _button.BorderBrushes.MouseOver = RendererHelpers.ConvertToBrush(Element.BorderColors.MouseOver);
@@ -188,7 +189,9 @@ namespace DuplicateFinder.WPF.Renderers
                     Control.BorderBrush = Element.BorderColor.ToBrush();
                     break;
                 case "BorderWidth":
-                    Control.BorderThickness = new Thickness(Element.BorderWidth);
+                    // As at creation, a negative width keeps the current border thickness.
+                    if (Element.BorderWidth >= 0)
+                        Control.BorderThickness = new Thickness(Element.BorderWidth);
                     break;
             }
         }

@@ -36,12 +36,15 @@ namespace DuplicateFinder.WPF.Renderers
                     }
 
                     // Style and weight come from the same conversion. Bold and Italic together
-                    // give bold upright text; see ConvertToFontStyle.
+                    // give bold italic text; see ConvertToFontStyle.
                     _textBlock.FontStyle = RendererHelpers.ConvertToFontStyle(Element.FontAttributes).Style;
                     _textBlock.FontWeight = RendererHelpers.ConvertToFontStyle(Element.FontAttributes).Weight;
                     _textBlock.TextAlignment = RendererHelpers.ConvertToTextAlignment(Element.HorizontalTextAlignment);
                     _textBlock.TextWrapping = RendererHelpers.ConvertToTextWrapping(Element.LineBreakMode);
-                    _textBlock.Foreground = RendererHelpers.ConvertToBrush(Element.TextColor);
+                    // A default color gives no brush, so the TextBlock keeps its inherited
+                    // foreground.
+                    if (!Element.TextColor.IsDefault)
+                        _textBlock.Foreground = RendererHelpers.ConvertToBrush(Element.TextColor);
                     _textBlock.Background = RendererHelpers.ConvertToBrush(Element.BackgroundColor);
                 }
                 catch (Exception ex)
@@ -110,7 +113,12 @@ namespace DuplicateFinder.WPF.Renderers
                     UpdateBackground();
                     break;
                 case "TextColor":
-                    Control.Foreground = RendererHelpers.ConvertToBrush(Element.TextColor);
+                    // A default color clears the local brush, so the inherited foreground applies
+                    // again.
+                    if (Element.TextColor.IsDefault)
+                        Control.ClearValue(System.Windows.Controls.TextBlock.ForegroundProperty);
+                    else
+                        Control.Foreground = RendererHelpers.ConvertToBrush(Element.TextColor);
                     break;
             }
         }

@@ -24,11 +24,12 @@ namespace DuplicateFinder.WPF.Renderers
             base.OnElementChanged(e);
             if (Control == null)
             {
-                // Value is not copied at creation. The ring shows the control's initial value
-                // until the element's Value first changes.
+                // Value is copied at creation, scaled by 100 as in PropertyChanged, so the ring
+                // starts at the element's value.
                 _radialProgress = new RadialProgress()
                 {
                     ProgressBarWidth = Element.ProgressBarWidth,
+                    Value = Element.Value*100,
                     TextColor = XamarinToWpfColor(Element.TextColor),
                     ProgressBarColor = XamarinToWpfColor(Element.ProgressBarColor),
                     FontSize = Element.FontSize

@@ -122,14 +122,15 @@ namespace DuplicateFinder.WPF.Renderers
                 result.Weight = System.Windows.FontWeights.Normal;
             }
 
-           // The switch matches exact values, so the Italic style is set only when Italic is the
-           // sole attribute. Bold | Italic keeps the Normal style.
+           // The switch matches exact values, so the Italic style is set when Italic is the sole
+           // attribute or comes with Bold.
            switch (fontAttributes)
             {
                 case FontAttributes.None:
                     result.Style = styleConverter.ConvertFromString("Normal") as System.Windows.FontStyle? ?? System.Windows.FontStyles.Normal;
                     break;
                 case FontAttributes.Italic:
+                case FontAttributes.Bold | FontAttributes.Italic:
                     result.Style = styleConverter.ConvertFromString("Italic") as System.Windows.FontStyle? ?? System.Windows.FontStyles.Italic;
                     break;
             }
