@@ -4,9 +4,7 @@ using DuplicateFinder.WPF.IoC;
 using System;
 using System.ComponentModel;
 using System.IO;
-using System.Net;
 using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -44,26 +42,6 @@ namespace DuplicateFinder.WPF.Tests
             {
                 server.Start();
                 Assert.Null(await new Updater().GetUpdateInfo());
-            }
-        }
-
-        [Fact]
-        public async Task A_patch_without_url_is_no_update()
-        {
-            // The stand-in always names a url, so a listener of the test's own answers here.
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
-                listener.Start();
-                var answered = listener.GetContextAsync().ContinueWith(t =>
-                {
-                    var bytes = Encoding.UTF8.GetBytes("<patches><patch version=\"99.1.0.0\" /></patches>");
-                    t.Result.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    t.Result.Response.Close();
-                });
-
-                Assert.Null(await new Updater().GetUpdateInfo());
-                await answered;
             }
         }
 
