@@ -66,7 +66,7 @@ public sealed class DuplicateScanPipeline
     {
         ArgumentNullException.ThrowIfNull(request);
         // Falls back to 64 KiB when the request gives zero or a negative length.
-        var partialLength = request.PartialHashLength > 0 ? request.PartialHashLength : 64 * 1024;
+        var partialLength = request.PartialHashLength > 0 ? request.PartialHashLength : ScanLimits.PartialHashLength;
         var gate = new ProgressGate(progress);
         long seen = 0;
 

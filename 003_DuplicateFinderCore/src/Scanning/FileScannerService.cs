@@ -29,7 +29,7 @@ public sealed partial class FileScannerService : IFileScannerService
     {
         // The 4096-entry bound makes scanners wait when the consumer falls behind, so memory stays
         // capped; several roots may write at once, hence SingleWriter is false.
-        var channel = Channel.CreateBounded<FileEntry>(new BoundedChannelOptions(4096)
+        var channel = Channel.CreateBounded<FileEntry>(new BoundedChannelOptions(ScanLimits.ChannelCapacity)
         {
             SingleReader = true,
             SingleWriter = false,
