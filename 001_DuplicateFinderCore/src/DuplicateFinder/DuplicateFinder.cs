@@ -1218,10 +1218,8 @@ namespace DuplicateFinder
             try
             {
                 string[] directories = Directory.GetDirectories(rootFolder);
-                string[] array = directories;
-                for (int i = 0; i < array.Length; i++)
+                foreach (string directory in directories)
                 {
-                    string directory = array[i];
                     ScanFiles(directory, fileExtension);
                     // Cancellation is only checked after each subdirectory returns, so a cancel
                     // request takes effect once the current subtree has been scanned.
@@ -1232,10 +1230,8 @@ namespace DuplicateFinder
                     }
                 }
                 string[] files = Directory.GetFiles(rootFolder, fileExtension);
-                string[] array2 = files;
-                for (int j = 0; j < array2.Length; j++)
+                foreach (string filename in files)
                 {
-                    string filename = array2[j];
                     // EndsWith is case-sensitive here, so only lowercase extensions pass this
                     // filter. For example, ".MP3" is skipped.
                     if (btnMusic.Checked && (!filename.EndsWith(".wma") && !filename.EndsWith(".mp3")))
@@ -1251,7 +1247,7 @@ namespace DuplicateFinder
                         FileInfo finfo = new FileInfo(filename);
                         // 104857600 = 100 × 1024 × 1024 bytes, the 100 MiB limit named on the
                         // boxLarge checkbox. A file of exactly that size is still scanned.
-                        if (finfo.Length > (long)104857600)
+                        if (finfo.Length > 104857600)
                         {
                             continue;
                         }
@@ -1406,9 +1402,8 @@ namespace DuplicateFinder
         public string ByteArrayToString(byte[] arrInput)
         {
             // The capacity is two characters per byte, e.g. 16 bytes → 32.
-            StringBuilder sOutput = new StringBuilder(unchecked(arrInput.Length) * 2);
-            int num = unchecked(arrInput.Length) - 1;
-            for (int i = 0; i <= num; i = unchecked(i + 1))
+            StringBuilder sOutput = new StringBuilder(arrInput.Length * 2);
+            for (int i = 0; i < arrInput.Length; i++)
             {
                 sOutput.Append(arrInput[i].ToString("X2"));
             }
@@ -1611,7 +1606,7 @@ namespace DuplicateFinder
                 string filename = item.SubItems[index].Text;
                 if (item.Selected)
                 {
-                    i = checked(i + 1);
+                    i++;
                     try
                     {
                         File.Delete(filename);
