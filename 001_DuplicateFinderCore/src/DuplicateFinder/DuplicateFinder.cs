@@ -1259,9 +1259,7 @@ namespace DuplicateFinder
                     }
                     catch (Exception ex)
                     {
-                        ProjectData.SetProjectError(ex);
                         API.write_error(ex);
-                        ProjectData.ClearProjectError();
                         continue;
                     }
                     if (boxDuplicates.Checked)
@@ -1316,10 +1314,7 @@ namespace DuplicateFinder
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                API.write_error(exception);
-                ProjectData.ClearProjectError();
+                API.write_error(ex);
             }
         }
 
@@ -1614,10 +1609,7 @@ namespace DuplicateFinder
                     }
                     catch (Exception ex)
                     {
-                        ProjectData.SetProjectError(ex);
-                        Exception exception = ex;
-                        API.write_error(exception);
-                        ProjectData.ClearProjectError();
+                        API.write_error(ex);
                     }
                 }
                 // Pumps the message queue after more than 100 deletions, so the form keeps
@@ -1662,11 +1654,8 @@ namespace DuplicateFinder
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                API.write_error(exception);
+                API.write_error(ex);
                 API.display_tooltip_alert(get_string("The file or folder specified may no longer exist."));
-                ProjectData.ClearProjectError();
             }
         }
 
