@@ -1185,7 +1185,7 @@ namespace DuplicateFinder
                 btnBrowse.Enabled = false;
                 hash_list.Clear();
                 file_count = 0.0;
-                lb.Columns[0].Text = Conversions.ToString(file_count) + " " + get_string("Files Scanned");
+                lb.Columns[0].Text = file_count.ToString() + " " + get_string("Files Scanned");
                 lb.Items.Clear();
                 API.start_progress_marquee(true);
                 // Progress is shown through the counter column and the marquee, not through
@@ -1291,7 +1291,7 @@ namespace DuplicateFinder
                     // specific_hash was set by btnSwitchToPathSelection_Click before the scan
                     // started. Both sides are lowercased, so a checksum typed in upper case still
                     // matches the lowercase output of GetMD5.
-                    if (boxSpecify.Checked && Operators.CompareString(hash.ToLower(), specific_hash.ToLower(), false) == 0)
+                    if (boxSpecify.Checked && hash.ToLower() == specific_hash.ToLower())
                     {
                         lb.BeginInvoke(new AddValue(AddItems), new object[2]
                         {
@@ -1299,7 +1299,7 @@ namespace DuplicateFinder
                                 filename
                         });
                     }
-                    if (boxChecksum.Checked && Operators.CompareString(hash.ToLower(), specific_hash.ToLower(), false) == 0)
+                    if (boxChecksum.Checked && hash.ToLower() == specific_hash.ToLower())
                     {
                         lb.BeginInvoke(new AddValue(AddItems), new object[2]
                         {
@@ -1325,7 +1325,7 @@ namespace DuplicateFinder
         private void AddToFileCount()
         {
             file_count += 1.0;
-            lb.Columns[0].Text = Conversions.ToString(file_count) + " " + get_string("Files Scanned");
+            lb.Columns[0].Text = file_count.ToString() + " " + get_string("Files Scanned");
         }
 
         /// <summary>
@@ -1361,7 +1361,7 @@ namespace DuplicateFinder
         /// </summary>
         public void AddItems(string first, string second)
         {
-            if (Operators.CompareString(first.ToString(), second.ToString(), false) != 0)
+            if (first != second)
             {
                 string[] items = new string[2]
                 {
@@ -1555,7 +1555,7 @@ namespace DuplicateFinder
         /// </summary>
         private void CancelScanToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (Operators.CompareString(CancelScanToolStripMenuItem.Text, get_string("Cancel"), false) == 0)
+            if (CancelScanToolStripMenuItem.Text == get_string("Cancel"))
             {
                 AnalysisWorker.CancelAsync();
                 AnalysisWorker.Dispose();
