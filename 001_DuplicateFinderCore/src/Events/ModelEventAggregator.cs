@@ -72,7 +72,7 @@ namespace DuplicateFinder.Core.Events
             DeleteFilesComplete?.Invoke(sender, success);
         }
 
-        public static void Invole_ExternalChecksCompleted(object sender, bool success)
+        public static void Invoke_ExternalChecksCompleted(object sender, bool success)
         {
             ExternalChecksCompleted?.Invoke(sender, success);
         }

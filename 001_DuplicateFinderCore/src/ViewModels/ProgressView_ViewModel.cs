@@ -79,7 +79,7 @@ namespace DuplicateFinder.Core.ViewModels
 
             // Reports true whenever a manager exists, even if it loaded no modules.
             bool fileWasChecked = externalManager != null;
-            Invole_ExternalChecksCompleted(this, fileWasChecked);
+            Invoke_ExternalChecksCompleted(this, fileWasChecked);
         }
 
         private void GroupedByHashesStarted(object sender, string e)
