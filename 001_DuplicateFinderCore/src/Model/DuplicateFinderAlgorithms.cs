@@ -29,7 +29,7 @@ namespace DuplicateFinder.Core.Model
         public ObservableCollection<Duplicate> Duplicates { get; private set; } = new ObservableCollection<Duplicate>();
 
         private CancellationTokenSource _cancelation = new CancellationTokenSource();
-        private static long _i;
+        private static long _elapsedMilliseconds;
 
         public DuplicateFinderAlgorithms()
         {
@@ -208,7 +208,7 @@ namespace DuplicateFinder.Core.Model
                 }
 
                 sw.Stop();
-                _i = sw.ElapsedMilliseconds;
+                _elapsedMilliseconds = sw.ElapsedMilliseconds;
 
                 foreach (var duplicateFileInfoList in result)
                 {
