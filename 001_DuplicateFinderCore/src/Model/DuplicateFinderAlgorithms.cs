@@ -65,7 +65,7 @@ namespace DuplicateFinder.Core.Model
                     if (File.Exists(original.FilePath) == false) //change original
                     {
                         //Get new Original
-                        original = exists.OrderBy(item => item.LastWriteDate).ToList().ToList()[0];
+                        original = exists.OrderBy(item => item.LastWriteDate).ToList()[0];
                         exists.Remove(original);
                     }
 
