@@ -91,7 +91,7 @@ namespace DuplicateFinder.Core.ViewModels
             {
                 // Not all selected files might actually have been removed, remove the once that aren't from the view models. 
                 // So that CleaningResultView doesn't claim files that aren't really deleted
-                var notRemovedFilesInfoVMs = (from fileInfoVM in this.FileInfoVMs where File.Exists(fileInfoVM.FileInfo.FilePath) == false select fileInfoVM).ToList();
+                var removedFilesInfoVMs = (from fileInfoVM in this.FileInfoVMs where File.Exists(fileInfoVM.FileInfo.FilePath) == false select fileInfoVM).ToList();
 
                 // The slide-out animation runs only when the progress view is still the current
                 // view, and it finishes before the view is swapped.
@@ -101,7 +101,7 @@ namespace DuplicateFinder.Core.ViewModels
                     await progressView.DoMoveLeftAnimation();
                 }
 
-                GlobalsCore.MainPage.ShowCleaningResultView(notRemovedFilesInfoVMs);
+                GlobalsCore.MainPage.ShowCleaningResultView(removedFilesInfoVMs);
             }
         }
 
