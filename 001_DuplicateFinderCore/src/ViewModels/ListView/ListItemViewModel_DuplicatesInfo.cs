@@ -16,7 +16,7 @@ namespace DuplicateFinder.Core.ViewModels.ListView
     public class ListItemViewModel_DuplicatesInfo : PropertyChangedBase
     {
         private string _originalFileName;
-        private ulong _fileSize;
+        private ulong _duplicatesSize;
         private bool _isSelected;
         private bool _isAllSelected;
         private int _selectedCount;
@@ -31,8 +31,8 @@ namespace DuplicateFinder.Core.ViewModels.ListView
 
         public ulong DuplicatesSize
         {
-            get => _fileSize;
-            set => SetValue(ref _fileSize, value);
+            get => _duplicatesSize;
+            set => SetValue(ref _duplicatesSize, value);
         }
 
         public int SelectedCount
