@@ -17,7 +17,7 @@ namespace DuplicateFinder.Core.Views
       InitializeComponent();
       viewModel_ = ViewModelManager.GetProgressViewViewModel();
       // Replaces any bound cancel command, so cancel always goes through BtnCancelClicked.
-      viewModel_!.CancelCommand = new Command(BtnCancelClicked);
+      viewModel_.CancelCommand = new Command(BtnCancelClicked);
       BindingContext = viewModel_;
       BackgroundColor = Color.Transparent;
 
@@ -25,8 +25,8 @@ namespace DuplicateFinder.Core.Views
       if (Device.RuntimePlatform == "WPF")
         {
         btnCancel.PropertyChanged += Btn_PropertyChanged;
-        btnClose!.PropertyChanged += Btn_PropertyChanged;
-        boxViewBottom!.Color = (Color)Application.Current.Resources["BoxViewBottom_Color_Default"];
+        btnClose.PropertyChanged += Btn_PropertyChanged;
+        boxViewBottom.Color = (Color)Application.Current.Resources["BoxViewBottom_Color_Default"];
         }
 
       }
@@ -40,8 +40,8 @@ namespace DuplicateFinder.Core.Views
       var translation = Width / 2 - (radialProgress.X + radialProgress.Width / 2.0);
       // Hides the texts on the main thread so they don't show in the left column as the content
       // slides over it.
-      Device.BeginInvokeOnMainThread( () => gridTexts!.IsVisible = false );
-      return contentGrid!.TranslateTo( translation, 0, length, Easing.SinInOut );
+      Device.BeginInvokeOnMainThread( () => gridTexts.IsVisible = false );
+      return contentGrid.TranslateTo( translation, 0, length, Easing.SinInOut );
       }
 
 
@@ -50,9 +50,9 @@ namespace DuplicateFinder.Core.Views
       {
       if (sender is XDesktopButton btn && e.PropertyName == "CurrentButtonState")
         {
-        if (btn.CurrentButtonState == ButtonStates.MouseOver) boxViewBottom!.Color = (Color)Application.Current.Resources["BoxViewBottom_Color_MouseOver"];
-        if (btn.CurrentButtonState == ButtonStates.MouseDown) boxViewBottom!.Color = (Color)Application.Current.Resources["BoxViewBottom_Color_MouseDown"];
-        if (btn.CurrentButtonState == ButtonStates.Normal) boxViewBottom!.Color = (Color)Application.Current.Resources["BoxViewBottom_Color_Default"];
+        if (btn.CurrentButtonState == ButtonStates.MouseOver) boxViewBottom.Color = (Color)Application.Current.Resources["BoxViewBottom_Color_MouseOver"];
+        if (btn.CurrentButtonState == ButtonStates.MouseDown) boxViewBottom.Color = (Color)Application.Current.Resources["BoxViewBottom_Color_MouseDown"];
+        if (btn.CurrentButtonState == ButtonStates.Normal) boxViewBottom.Color = (Color)Application.Current.Resources["BoxViewBottom_Color_Default"];
         }
       }
 
@@ -66,7 +66,7 @@ namespace DuplicateFinder.Core.Views
       if (viewModel_?.StartCancel() ?? false)
         {
         btnCancel.IsVisible = false;
-        lblCanceling!.IsVisible = true;
+        lblCanceling.IsVisible = true;
         }
       }
 
