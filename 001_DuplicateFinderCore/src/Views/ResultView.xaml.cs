@@ -66,7 +66,7 @@ namespace DuplicateFinder.Core.Views
                 // The distance is half the image's current rendered width plus the margin, for
                 // example 120 / 2 + 20 = 80 units to the right. It is zero if the view has not
                 // been laid out yet.
-                var lengthToMove = (double)(imgSuccess.Width / 2) + btnFolderMargin;
+                var lengthToMove = imgSuccess.Width / 2 + btnFolderMargin;
 
                 // The controls are hidden through the main-thread queue, so the translation below
                 // may start before they disappear.
