@@ -140,7 +140,7 @@ namespace DuplicateFinder
 
 						// Exit code 1 brings this window back. Any other code closes this instance
 						// with code 0.
-						if ( p.ExitCode == 1 ) {
+						if ( p.ExitCode == (int)IdleViewType.ExternalCleaned ) {
 							window.ShowTaskbarIcon ();
 							window.SetWindowState ( WPFWindowState.Normal );
 							window.Activate ();
