@@ -2,7 +2,7 @@ using DuplicateFinder.Core.Events;
 using DuplicateFinder.Core.Helpers;
 using System;
 using System.Windows.Input;
-using InjectionContainer = DuplicateFinder.WPF.IoC.WPFMainWindow;
+using DuplicateFinder.WPF.IoC;
 
 namespace DuplicateFinder.WPF.Commands
 {
@@ -55,7 +55,7 @@ namespace DuplicateFinder.WPF.Commands
             // The same switch that turns off the fade-in also skips the closing fade.
             if (!GlobalsCore.CommandLineArgs.NoFadeInAnimation)
             {
-                new InjectionContainer().RunCloseAnimation(CloseAnimation_Completed);
+                new WPFMainWindow().RunCloseAnimation(CloseAnimation_Completed);
             }
             else
             {
