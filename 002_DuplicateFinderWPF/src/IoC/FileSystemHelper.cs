@@ -153,14 +153,14 @@ namespace DuplicateFinder.WPF.IoC
                 ReportProgress(0, AppStrings.FileSystemHelper_Win_ReadingMFT);
                 FileList = new ConcurrentBag<IFileInfo>();
 
-                Kernel32 obj = new Kernel32();
+                Kernel32 mft = new Kernel32();
                 Dictionary<ulong, FileNameAndFrn> DicAllFilesAndFolders = new Dictionary<ulong, FileNameAndFrn>();
                 string drive = Path.GetPathRoot(folderPath);
                 // For example "C:\" becomes "C:", the form assigned to Drive.
                 drive = Regex.Replace(drive, @"\\", "");
 
-                obj.Drive = drive;
-                obj.EnumerateVolume(ref DicAllFilesAndFolders, null);
+                mft.Drive = drive;
+                mft.EnumerateVolume(ref DicAllFilesAndFolders, null);
 
                 Int64 i = 0;
                 double progress_ = 0;
@@ -175,10 +175,10 @@ namespace DuplicateFinder.WPF.IoC
 
                     // Walks up the parents until an FRN is not in the directory table, prepending
                     // one folder name per step.
-                    while (obj.Directories.ContainsKey(FRN_))
+                    while (mft.Directories.ContainsKey(FRN_))
                     {
-                        PATH_ = obj.Directories[FRN_].Name + "\\" + PATH_;
-                        FRN_ = obj.Directories[FRN_].ParentFrn;
+                        PATH_ = mft.Directories[FRN_].Name + "\\" + PATH_;
+                        FRN_ = mft.Directories[FRN_].ParentFrn;
                     }
 
                     PATH_ = Regex.Replace(PATH_, @"\\\\.\\", ""); //\\.\ entfernen
