@@ -36,20 +36,20 @@ namespace DuplicateFinder.WPF.IoC
         {
             var proc = System.Diagnostics.Process.GetCurrentProcess();
 
-            var startInfo = new System.Diagnostics.Process();
+            var elevatedProcess = new System.Diagnostics.Process();
             // Arguments are appended without a separator, so CommandLineArgs needs its own leading
             // space when existing arguments are present.
-            startInfo.StartInfo = proc.StartInfo;
-            startInfo.StartInfo.Arguments += CommandLineArgs;
-            startInfo.StartInfo.FileName = proc.MainModule.FileName;
-            startInfo.StartInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(proc.MainModule.FileName);
+            elevatedProcess.StartInfo = proc.StartInfo;
+            elevatedProcess.StartInfo.Arguments += CommandLineArgs;
+            elevatedProcess.StartInfo.FileName = proc.MainModule.FileName;
+            elevatedProcess.StartInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(proc.MainModule.FileName);
             // The "runas" verb works only through the shell, so UseShellExecute must be true.
-            startInfo.StartInfo.UseShellExecute = true;
-            startInfo.StartInfo.Verb = "runas";
+            elevatedProcess.StartInfo.UseShellExecute = true;
+            elevatedProcess.StartInfo.Verb = "runas";
 
             try
             {
-                if (!startInfo.Start())
+                if (!elevatedProcess.Start())
                 {
                     return null;
                 }
@@ -65,7 +65,7 @@ namespace DuplicateFinder.WPF.IoC
             }
             // Returns the started elevated process. The current process keeps running, and ending
             // it is left to the caller.
-            return startInfo;
+            return elevatedProcess;
         }
     }
 }
