@@ -30,14 +30,14 @@ namespace DuplicateFinder.WPF
                 CultureInfo.CurrentCulture = culture;
             }
 
-            var init = new WPFProcess();
+            var wpfProcess = new WPFProcess();
 #pragma warning disable 612
             Logger.Instance.Trace("##############################################################################");
             Logger.Instance.Trace("##############################################################################");
 #pragma warning restore 612
             Logger.Instance.Trace("START: " + GlobalsCore.MainExePath);
             Logger.Instance.Trace("WorkingDir: " + Directory.GetCurrentDirectory());
-            Logger.Instance.Trace("IsAdmin: " + init.IsAdmin);
+            Logger.Instance.Trace("IsAdmin: " + wpfProcess.IsAdmin);
             var exeVersion = GlobalsCore.MainExeVersion;
             Logger.Instance.Trace("Version:" + exeVersion + "(from " + File.GetLastWriteTimeUtc(GlobalsCore.MainExePath).ToUniversalTime() + " UTC)");
             Logger.Instance.Trace("Commandline: " + Environment.CommandLine);
