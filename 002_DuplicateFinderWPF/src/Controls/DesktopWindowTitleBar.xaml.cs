@@ -37,9 +37,9 @@ namespace DuplicateFinder.WPF.Controls
             // Each mouse state gets its own image. The button's size comes from the image file on
             // disk, scaled for the display DPI, not from these sources.
             GlobalsWPF.MouseStateImages closeImages = GlobalsWPF.getImagesFromResources(WPF.Resources.ImageNames.BtnClose);
-            btnClose.MouseStatesImage.Default = (ImageSource)closeImages.Default;
-            btnClose.MouseStatesImage.MouseOver = (ImageSource)closeImages.MouseOver;
-            btnClose.MouseStatesImage.MouseDown = (ImageSource)closeImages.MouseDown;
+            btnClose.MouseStatesImage.Default = closeImages.Default;
+            btnClose.MouseStatesImage.MouseOver = closeImages.MouseOver;
+            btnClose.MouseStatesImage.MouseDown = closeImages.MouseDown;
             Xamarin.Forms.Size size = new IoC.Tools.ImageTools().getDPIScaledSize(Core.Helpers.GlobalsCore.ResourceDirectory + WPF.Resources.ImageNames.BtnClose);
             btnClose.Width = size.Width;
             btnClose.Height = size.Height;
@@ -54,7 +54,7 @@ namespace DuplicateFinder.WPF.Controls
             // DragMove throws unless the left button is down, so other buttons must not reach it.
             if (e.ChangedButton == MouseButton.Left)
             {
-                ((App)Application.Current).MainWindow.DragMove();
+                Application.Current.MainWindow.DragMove();
             }
         }
 
