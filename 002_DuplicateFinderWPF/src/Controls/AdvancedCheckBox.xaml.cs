@@ -11,9 +11,9 @@ namespace DuplicateFinder.WPF.Controls
         /// </summary>
         public class Images : DependencyObject
         {
-            public static readonly DependencyProperty CheckedProperty = DependencyProperty.Register("Selected", typeof(string), typeof(Images), new PropertyMetadata((PropertyChangedCallback)null));
+            public static readonly DependencyProperty CheckedProperty = DependencyProperty.Register("Selected", typeof(string), typeof(Images), new PropertyMetadata(null));
 
-            public static readonly DependencyProperty UnCheckedProperty = DependencyProperty.Register("UnSelected", typeof(string), typeof(Images), new PropertyMetadata((PropertyChangedCallback)null));
+            public static readonly DependencyProperty UnCheckedProperty = DependencyProperty.Register("UnSelected", typeof(string), typeof(Images), new PropertyMetadata(null));
 
             public string Selected
             {
@@ -87,10 +87,10 @@ namespace DuplicateFinder.WPF.Controls
             {
                 case "IsEnabled":
                     {
-                        string stateName2 = IsEnabled ? "Normal" : "DisabledColor";
+                        string stateName = IsEnabled ? "Normal" : "DisabledColor";
                         // The state groups are declared on the border rather than in a template,
                         // so transitions must target the border by element.
-                        VisualStateManager.GoToElementState(border, stateName2, true);
+                        VisualStateManager.GoToElementState(border, stateName, true);
                         break;
                     }
                 case "Checked":
