@@ -158,9 +158,9 @@ namespace DuplicateFinder.WPF.Renderers
         /// </summary>
         public static string GetNameOf(object xamarinControl)
         {
-            var propertyInfo = ((Xamarin.Forms.Element)xamarinControl).Parent.Parent.Parent.Parent.Parent.GetType().GetFields();
+            var fields = ((Xamarin.Forms.Element)xamarinControl).Parent.Parent.Parent.Parent.Parent.GetType().GetFields();
 
-            foreach (var item in propertyInfo)
+            foreach (var item in fields)
             {
                 item.GetValue(xamarinControl);
             }
