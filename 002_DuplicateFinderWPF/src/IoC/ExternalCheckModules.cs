@@ -86,7 +86,7 @@ namespace DuplicateFinder.WPF.IoC
         /// and -1 for the defaulted parameters.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        private delegate void ExecuteCheckOfModuleDelegate(IntPtr ICheckModule, string CheckTarget="", int CheckTargetBufferSize=0, int CheckParam=+-1);
+        private delegate void ExecuteCheckOfModuleDelegate(IntPtr ICheckModule, string CheckTarget="", int CheckTargetBufferSize=0, int CheckParam=-1);
 
         public void ExecuteCheck()
         {
