@@ -146,8 +146,7 @@ namespace DuplicateFinder.WPF.IoC
             // message.
             if (_currentProcessId == 0)
             {
-                var pid = Process.GetCurrentProcess().Id;
-                _currentProcessId = pid;
+                _currentProcessId = Process.GetCurrentProcess().Id;
             }
             var now = DateTime.Now;
             // Month comes before day, and milliseconds follow a comma.
