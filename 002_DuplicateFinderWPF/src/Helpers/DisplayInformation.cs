@@ -51,8 +51,7 @@ namespace DuplicateFinder.WPF.Helpers
                     // exists.
                     if (dpiScalingFactor_ == 1.0 && System.Windows.Application.Current.MainWindow != null)
                     {
-                        DpiScale DPI_ = VisualTreeHelper.GetDpi(System.Windows.Application.Current.MainWindow);
-                        dpiScalingFactor_ = DPI_.DpiScaleX;
+                        dpiScalingFactor_ = VisualTreeHelper.GetDpi(System.Windows.Application.Current.MainWindow).DpiScaleX;
                     }
 
                     // A non-zero command-line factor overrides every measured value.
