@@ -161,8 +161,7 @@ namespace DuplicateFinder.WPF.Helpers
         private static void DPIScaleDictionary(ResourceDictionary Dictionary)
         {
             // A new WPFMainWindow is created for every dictionary only to read DPIFactor.
-            DuplicateFinder.WPF.IoC.WPFMainWindow wPFMainWindow = new DuplicateFinder.WPF.IoC.WPFMainWindow();
-            double DPIFactor = wPFMainWindow.DPIFactor;
+            double DPIFactor = new WPFMainWindow().DPIFactor;
 
             List<string> keys = new List<string>();
             List<string> keysToScale = new List<string>()
