@@ -90,8 +90,8 @@ namespace DuplicateFinder
 				IWPFProcess process = DependencyService.Get<IWPFProcess> ();
 	
 				if ( process.IsAdmin == true ) {
-					ModelManager.FileSystemHelper?.GetFileListAsync(searchPath);
 					GlobalsCore.MainPage.ShowProgressView ();
+					ModelManager.FileSystemHelper?.GetFileListAsync(searchPath);
 
 				} else {
 					IWPFMainWindow window = DependencyService.Get<IWPFMainWindow> ();
@@ -150,8 +150,8 @@ namespace DuplicateFinder
 					}
 				}
 			} else {
-				ModelManager.FileSystemHelper?.GetFileListAsync(searchPath);
 				GlobalsCore.MainPage.ShowProgressView ();
+				ModelManager.FileSystemHelper?.GetFileListAsync(searchPath);
 			}
 		}
 	}

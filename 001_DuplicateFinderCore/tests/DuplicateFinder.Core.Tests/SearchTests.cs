@@ -72,14 +72,14 @@ namespace DuplicateFinder.Core.Tests
             ModelEventAggregator.GroupedByHashesComplete += hashed;
             try
             {
-                TestApp.Start().StartDuplicateSearch(dir);
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => TestApp.Start().StartDuplicateSearch(dir));
                 TestApp.WaitUntil(() => results.Count == 1);
                 Assert.True(canceled);
                 Assert.Equal("listed False", results[0]);
                 TestApp.WaitUntil(() => GlobalsCore.MainPage.CurrentView is Views.StartView);
 
                 cancelListing = canceled = false;
-                TestApp.Start().StartDuplicateSearch(dir);
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => TestApp.Start().StartDuplicateSearch(dir));
                 TestApp.WaitUntil(() => results.Count == 3);
                 Assert.True(canceled);
                 Assert.Equal(new[] { "listed True", "hashed False" }, results.Skip(1));

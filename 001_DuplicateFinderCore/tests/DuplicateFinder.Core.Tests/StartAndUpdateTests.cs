@@ -84,7 +84,7 @@ namespace DuplicateFinder.Core.Tests
                 void Searched(string dir, Action start)
                 {
                     views.Clear();
-                    start();
+                    Device.BeginInvokeOnMainThread(start);
                     TestApp.WaitUntil(() => views.Count == 2);
                     Assert.Equal(new[] { "ProgressView", "ResultView" }, views);
                     Assert.Equal(Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(p => p),

@@ -95,6 +95,8 @@ namespace DuplicateFinder.Core.Tests
                 DependencyService.Register<IFileSystemHelper, WPF.IoC.FileSystemHelper>();
                 DependencyService.Register<IFilePreviewImage, NoPreview>();
                 app_ = new App();
+                // The start view comes through the main thread's queue; tests begin once it shows.
+                WaitUntil(() => GlobalsCore.MainPage.CurrentView != null);
             }
             return app_;
         }
@@ -130,12 +132,12 @@ namespace DuplicateFinder.Core.Tests
         }
 
         /// <summary>
-        /// Starts a search as the start view does and waits for the result view.
+        /// Starts a search on the main thread, as the start view does, and waits for the result view.
         /// </summary>
         public static void Search(string dir)
         {
             var view = Start().MainPage is MainPage page ? page.CurrentView : null;
-            Start().StartDuplicateSearch(dir);
+            Device.BeginInvokeOnMainThread(() => Start().StartDuplicateSearch(dir));
             WaitUntil(() => GlobalsCore.MainPage.CurrentView is Views.ResultView && GlobalsCore.MainPage.CurrentView != view);
         }
     }
