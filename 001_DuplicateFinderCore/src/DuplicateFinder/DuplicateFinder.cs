@@ -1514,7 +1514,7 @@ namespace DuplicateFinder
             }
             if (boxSpecify.Checked)
             {
-                if (My.MyProject.Computer.FileSystem.FileExists(txtFilePath.Text))
+                if (Microsoft.VisualBasic.FileIO.FileSystem.FileExists(txtFilePath.Text))
                 {
                     // The chosen file is hashed once here on the UI thread, so a large file blocks
                     // the form while it is read.
