@@ -44,7 +44,9 @@ namespace DuplicateFinder.WPF.IoC
                         encoder.Frames.Add(BitmapFrame.Create(shellImage));
                         encoder.Save(stream);
 
-                        source = ImageSource.FromStream(() => { return new MemoryStream(stream.ToArray()); });
+                        // The bytes are taken once; each call gets a fresh stream over them.
+                        byte[] png = stream.ToArray();
+                        source = ImageSource.FromStream(() => { return new MemoryStream(png); });
                     }
                     catch (Exception ex)
                     {
